@@ -499,6 +499,88 @@ namespace VALTAVO
 
 		}
 
+		/// <summary>
+		/// Asks the chosen unit for its historical log or self-test result.
+		/// </summary>
+		private unsafe void SendDownRequest()
+		{
+			_tCOM_REQUEST_PARAM request = new _tCOM_REQUEST_PARAM();
+
+			request.unit = 1;
+			if (this.rdo_IIS2.Checked)
+				request.unit = 2;
+			else if (this.rdo_SDS1.Checked)
+				request.unit = 3;
+			else if (this.rdo_SDS2.Checked)
+				request.unit = 4;
+			else if (this.rdo_EDS.Checked)
+				request.unit = 7;
+			request.command = (this.mLogType == LogType.HistoricalData) ? 5 : 6;
+			this.SendRequest(&request);
+		}
+
+		/// <summary>
+		/// Frames with status 1 hold records; the last one holds the index of the download,
+		/// which is written to the .IDX work file and read back for the date and time. The
+		/// animation then closes with OK; with no answer it closes with Cancel.
+		/// </summary>
+		private unsafe void ReceiveHistResponse(_tCOM_RESPONSE_PARAM* response)
+		{
+			if (response->status >= 0x80)
+			{
+				this.mAnimation.DialogResult = DialogResult.Cancel;
+				MessageBox.Show(this, "No answer from the unit.", this.lblMain.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
+			if (response->status == 1)
+			{
+				this.mLogData.SetLogs(response, response->length);
+				return;
+			}
+			string idxFile = new string(Module.GetString((ATL.t*)((byte*)VALTAVOMain.pApp + 68)));
+			byte[] index = new byte[response->length];
+			System.Runtime.InteropServices.Marshal.Copy((IntPtr)response->data, index, 0, index.Length);
+			System.IO.File.WriteAllBytes(idxFile, index);
+			this.mLogData.Read_Idx(idxFile);
+			this.mAnimation.DialogResult = DialogResult.OK;
+		}
+
+		/// <summary>
+		/// A self-test result comes in the same frames as a historical log.
+		/// </summary>
+		private unsafe void ReceiveSelfTestResponse(_tCOM_RESPONSE_PARAM* response)
+		{
+			this.ReceiveHistResponse(response);
+		}
+
+		private void cmdOpen_Click(object sender, System.EventArgs e)
+		{
+			if (this.openFileDialog1.ShowDialog() == DialogResult.OK)
+			{
+				this.OpenLog(this.openFileDialog1.FileName);
+			}
+		}
+
+		/// <summary>
+		/// Lists a saved log file; a file that is not one gives a message.
+		/// </summary>
+		public void OpenLog(string fileName)
+		{
+			string[] lines;
+
+			try
+			{
+				lines = this.mLogData.GetLogs(fileName, 0);
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(this, ex.Message, "View File", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
+			this.ListBox1.Items.Clear();
+			this.ListBox1.Items.AddRange(lines);
+		}
+
 		private void cmdRefresh_Click(object sender, System.EventArgs e)
 		{
 			this.SendDownRequest();

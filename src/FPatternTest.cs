@@ -239,6 +239,55 @@ namespace VALTAVO
 		#endregion
 
 		/// <summary>
+		/// Sends the test string to the chosen unit, with the controls locked until it answers.
+		/// </summary>
+		unsafe private void btn_Exec_Click(object sender, System.EventArgs e)
+		{
+			_tCOM_REQUEST_PARAM request = new _tCOM_REQUEST_PARAM();
+			byte[] text = System.Text.Encoding.ASCII.GetBytes(txt_Rq_TXT.Text);
+
+			if(text.Length == 0)
+			{
+				MessageBox.Show(this, "Enter the test string.", "Pattern Test", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return;
+			}
+			request.unit = 1;
+			if(rdo_IIS2.Checked)
+				request.unit = 2;
+			else if(rdo_SDS1.Checked)
+				request.unit = 3;
+			else if(rdo_SDS2.Checked)
+				request.unit = 4;
+			else if(rdo_EDS.Checked)
+				request.unit = 7;
+			request.command = 7;
+			request.length = Math.Min(text.Length, 217);
+			System.Runtime.InteropServices.Marshal.Copy(text, 0, (IntPtr)request.data, request.length);
+			EnableControl(false);
+			if(!mParent.SendRequest(&request))
+			{
+				EnableControl(true);
+			}
+		}
+
+		/// <summary>
+		/// Tells the user the text that the unit now shows.
+		/// </summary>
+		unsafe public void ReceiveResponse(_tCOM_RESPONSE_PARAM* rsp)
+		{
+			string unit = VALTAVO.Communication.CConstCommPID.UnitName(rsp->unit);
+
+			EnableControl(true);
+			if(rsp->status >= 0x80)
+			{
+				MessageBox.Show(this, "No answer from " + unit + ".", "Pattern Test", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
+			MessageBox.Show(this, unit + " now shows \"" + System.Text.Encoding.ASCII.GetString(rsp->data, rsp->length) + "\".",
+				"Pattern Test", MessageBoxButtons.OK, MessageBoxIcon.Information);
+		}
+
+		/// <summary>
 		/// Fires on both show and hide; the parent is only notified on hide, because EnableTimer
 		/// checks Visible after the change has taken effect.
 		/// </summary>

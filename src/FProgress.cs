@@ -55,6 +55,127 @@ namespace VALTAVO
 			demandRestart();
 		}
 		/// <summary>
+		/// Shows the dialog, which starts the download of parent.mFilePtn when it is activated,
+		/// and makes ready for the next download once it has closed.
+		/// </summary>
+		public DialogResult StartDownload() {
+			DialogResult result;
+			init = true;
+			result = ShowDialog();
+			demandRestart();
+			return result;
+		}
+		/// <summary>
+		/// Stops the phases and lets the main window poll the units again.
+		/// </summary>
+		private void demandRestart() {
+			timer1.Enabled = false;
+			init = false;
+			Module.bFstSTSflg = 0;
+			parent.mDownloadingFlag = false;
+			parent.mCnctSendingFlag = false;
+		}
+		/// <summary>
+		/// Reads the work copy of the image that Module.pz made: its size, CRC-16 and version
+		/// record go into the start request.
+		/// </summary>
+		unsafe private void SetDownloadData(int ptn) {
+			byte[] image = System.IO.File.ReadAllBytes(new string(Module.GetString((ATL.t*)((byte*)VALTAVOMain.pApp + 64))));
+			bytes = 0;
+			bytesMax = (uint)image.Length;
+			fixed(byte* p = image) {
+				crc = Module.ComputeCrc16(p, bytesMax, 0);
+			}
+			pramObj = new Object[] { ptn, image };
+			progressBar1.Maximum = image.Length;
+			lblMessage.Text = "Downloading to " + VALTAVO.Communication.CConstCommPID.UnitName(ptn & 255);
+			lblUnit1.Text = "bytes";
+			lblUnit2.Text = "bytes";
+			ShowBytes();
+		}
+		private void ShowBytes() {
+			progressBar1.Value = (int)Math.Min(bytes, bytesMax);
+			lblValue1.Text = bytes.ToString();
+			lblValue2.Text = "of " + bytesMax.ToString();
+		}
+		/// <summary>
+		/// Phase 1: type (1), size (4), CRC-16 (2) and version record (36) of the image.
+		/// </summary>
+		unsafe private bool SendSoftDownValtavoRequest() {
+			_tCOM_REQUEST_PARAM request = new _tCOM_REQUEST_PARAM();
+			int ptn = (int)pramObj[0];
+			byte[] image = (byte[])pramObj[1];
+			request.unit = ptn & 255;
+			request.command = 14;
+			request.length = 7 + SYSAZA_Structures.VersionRecord.Size;
+			request.data[0] = (byte)(ptn >> 8);
+			Module.PutInt32(request.data + 1, image.Length);
+			request.data[5] = (byte)(crc >> 8);
+			request.data[6] = (byte)crc;
+			System.Runtime.InteropServices.Marshal.Copy(image, 0, (IntPtr)(request.data + 7), Math.Min(image.Length, SYSAZA_Structures.VersionRecord.Size));
+			return parent.SendRequest(&request);
+		}
+		/// <summary>
+		/// Phase 2: the communication's download sequence sends the work file frame by frame.
+		/// </summary>
+		private bool SendSoftDownValtavoRequest2() {
+			return SendDownloadRequest(15);
+		}
+		/// <summary>
+		/// Phase 3: the end, on which the unit checks the CRC.
+		/// </summary>
+		private bool SendSoftDownValtavoRequest3() {
+			return SendDownloadRequest(16);
+		}
+		unsafe private bool SendDownloadRequest(int command) {
+			_tCOM_REQUEST_PARAM request = new _tCOM_REQUEST_PARAM();
+			request.unit = (int)pramObj[0] & 255;
+			request.command = command;
+			return parent.SendRequest(&request);
+		}
+		/// <summary>
+		/// Each answer of the unit lets the next phase go (mDownloadingFlag down) or ends the
+		/// download with a message.
+		/// </summary>
+		unsafe public void ReceiveResponse(_tCOM_RESPONSE_PARAM* rsp) {
+			if(rsp->status >= 0x80) {
+				exitDownloadProgress(DialogResult.Abort, "No answer from the unit.", "Download", MessageBoxIcon.Error);
+				return;
+			}
+			switch(rsp->command) {
+				case 14:
+					btnAbort.Enabled = true;
+					parent.mDownloadingFlag = false;
+					break;
+				case 15:
+					bytes = (uint)Module.GetInt32(rsp->data);
+					ShowBytes();
+					if(bytes >= bytesMax) {
+						parent.mDownloadingFlag = false;
+					}
+					break;
+				case 16:
+					if(rsp->data[0] == 0) {
+						exitDownloadProgress(DialogResult.OK, "Download completed: the unit's CRC check passed.", "Download", MessageBoxIcon.Information);
+					}
+					else {
+						exitDownloadProgress(DialogResult.Abort, "CRC error: the unit did not take the software.", "Download", MessageBoxIcon.Error);
+					}
+					break;
+				case 17:
+					exitDownloadProgress(DialogResult.Abort, "The unit reported an error during the download.", "Download", MessageBoxIcon.Error);
+					break;
+				case 18:
+					exitDownloadProgress(DialogResult.Abort, "Download aborted at " + abortPoint.ToString() + " bytes.", "Download", MessageBoxIcon.Warning);
+					break;
+			}
+		}
+		private void btnAbort_Click(object sender, System.EventArgs e) {
+			btnAbort.Enabled = false;
+			abortPoint = bytes;
+			parent.SendAbortRequest();
+		}
+		/// <summary>
 		/// 使用されているリソースに後処理を実行します。
 		/// </summary>
 		protected override void Dispose( bool disposing )

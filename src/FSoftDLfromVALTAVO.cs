@@ -489,6 +489,115 @@ namespace VALTAVO
 			}
 		}
 
+		unsafe private void SendSoftVerRequest()
+		{
+			SendVersionRequest(3);
+		}
+
+		unsafe private void SendDataVerRequest()
+		{
+			SendVersionRequest(4);
+		}
+
+		/// <summary>
+		/// Asks the unit in Module.fo for its versions, with the controls locked until the
+		/// answer has come.
+		/// </summary>
+		unsafe private void SendVersionRequest(int command)
+		{
+			_tCOM_REQUEST_PARAM request = new _tCOM_REQUEST_PARAM();
+
+			request.unit = Module.fo;
+			request.command = command;
+			EnableControl(false);
+			if(!mParent.SendRequest(&request))
+			{
+				EnableControl(true);
+			}
+		}
+
+		/// <summary>
+		/// Lists each version record of the answer under SOFTWARE LOADED INTO THE TRAIN.
+		/// </summary>
+		unsafe public void ReceiveResponse(_tCOM_RESPONSE_PARAM* rsp)
+		{
+			if(rsp->status >= 0x80)
+			{
+				EnableControl(true);
+				MessageBox.Show(this, "No answer from the unit.", "Software Download", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
+			listBox_Version.Items.AddRange(SYSAZA_Structures.VersionRecord.Lines(rsp->data, rsp->length));
+			if(rsp->status != 1)
+			{
+				EnableControl(true);
+			}
+		}
+
+		/// <summary>
+		/// The chosen unit and type: unit code in the low byte, 0 application, 1 boot, 2 data
+		/// above it.
+		/// </summary>
+		private int SelectedFilePtn()
+		{
+			int ptn = 1;
+
+			if(rdo_IIS2.Checked)
+				ptn = 2;
+			else if(rdo_SDS1.Checked)
+				ptn = 3;
+			else if(rdo_SDS2.Checked)
+				ptn = 4;
+			else if(rdo_EDS.Checked)
+				ptn = 7;
+			if(rdo_Boot.Checked)
+				ptn |= 1 << 8;
+			else if(rdo_Data.Checked)
+				ptn |= 2 << 8;
+			return ptn;
+		}
+
+		/// <summary>
+		/// Lists the version record of the store's image for the chosen unit and type, or
+		/// nothing when the store has none.
+		/// </summary>
+		unsafe private void RenewLocalVersion()
+		{
+			string path = Module.StoreImagePath(SelectedFilePtn());
+			byte[] record = new byte[SYSAZA_Structures.VersionRecord.Size];
+
+			listBox_Version2.Items.Clear();
+			if(!System.IO.File.Exists(path))
+			{
+				return;
+			}
+			using(System.IO.FileStream stream = System.IO.File.OpenRead(path))
+			{
+				if(stream.Read(record, 0, record.Length) < record.Length)
+				{
+					return;
+				}
+			}
+			fixed(byte* p = record)
+			{
+				listBox_Version2.Items.AddRange(SYSAZA_Structures.VersionRecord.Lines(p, record.Length));
+			}
+		}
+
+		/// <summary>
+		/// Downloads the chosen image into the chosen unit through the progress dialog.
+		/// </summary>
+		private void btn_DLSlctSW_Click(object sender, System.EventArgs e)
+		{
+			if(listBox_Version2.SelectedIndex == -1)
+			{
+				MessageBox.Show(this, "Select the software to download.", "Software Download", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return;
+			}
+			mParent.mFilePtn = SelectedFilePtn();
+			mProgress.StartDownload();
+		}
+
 		private void rdo_IIS1_CheckedChanged(object sender, System.EventArgs e)
 		{
 			// Version値の更新

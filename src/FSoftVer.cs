@@ -431,6 +431,52 @@ namespace VALTAVO
 				SendDataVerRequest();
 			}
 		}
+
+		/// <summary>
+		/// Asks the unit in Module.fp for its software versions, with the controls locked until
+		/// the answer has come.
+		/// </summary>
+		private void SendSoftVerRequest()
+		{
+			SendVersionRequest(3);
+		}
+
+		private void SendDataVerRequest()
+		{
+			SendVersionRequest(4);
+		}
+
+		unsafe private void SendVersionRequest(int command)
+		{
+			_tCOM_REQUEST_PARAM request = new _tCOM_REQUEST_PARAM();
+
+			request.unit = Module.fp;
+			request.command = command;
+			EnableControl(false);
+			if(!mParent.SendRequest(&request))
+			{
+				EnableControl(true);
+			}
+		}
+
+		/// <summary>
+		/// Lists each version record of the answer; the last frame, or no answer, unlocks the
+		/// controls.
+		/// </summary>
+		unsafe public void ReceiveResponse(_tCOM_RESPONSE_PARAM* rsp)
+		{
+			if(rsp->status >= 0x80)
+			{
+				EnableControl(true);
+				MessageBox.Show(this, "No answer from the unit.", "System SW Version", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
+			listBox_Version.Items.AddRange(VersionRecord.Lines(rsp->data, rsp->length));
+			if(rsp->status != 1)
+			{
+				EnableControl(true);
+			}
+		}
 			#endregion
 	}
 	#endregion

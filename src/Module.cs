@@ -13,14 +13,17 @@ internal partial class Module
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
+    [DllImport("kernel32.dll")]
     public static extern unsafe int SetEvent(void* eventHandle);
 
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("kernel32.dll")]
     public static extern void Sleep(uint milliseconds);
 
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("msvcr80.dll")]
     public static extern unsafe void delete(void* pointer);
 
     [SuppressUnmanagedCodeSecurity]
@@ -29,6 +32,7 @@ internal partial class Module
 
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("msvcr80.dll")]
     public static extern unsafe void* @new(uint size);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -73,6 +77,7 @@ internal partial class Module
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
+    [DllImport("msvcrt")]
     public static extern unsafe uint strlen(sbyte* text);
 
     [SuppressUnmanagedCodeSecurity]
@@ -153,18 +158,22 @@ internal partial class Module
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
+    [DllImport("WkWin32.dll")]
     public static extern unsafe int WkbClose2(HWKBENTRY__* entry);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
+    [DllImport("WkWin32.dll")]
     public static extern unsafe HWKBENTRY__* WkbOpen2(HWKBSYSTEM__* system, uint flags, sbyte* name, int mode, int options, void* context);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
+    [DllImport("msvcr80.dll", EntryPoint = "low_malloc")]
     public static extern unsafe void* malloc(uint size);
 
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("msvcr80.dll", EntryPoint = "low_free")]
     public static extern unsafe void free(void* memory);
 
     [SuppressUnmanagedCodeSecurity]
@@ -177,34 +186,42 @@ internal partial class Module
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
+    [DllImport("kernel32.dll")]
     public static extern unsafe void* CreateEventA(_SECURITY_ATTRIBUTES* eventAttributes, int manualReset, int initialState, sbyte* name);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
+    [DllImport("ldv32.dll")]
     public static extern short ldv_close(short handle);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
+    [DllImport("ldv32.dll")]
     public static extern unsafe short ldv_register_event(short handle, void* eventHandle);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
+    [DllImport("ldv32.dll")]
     public static extern unsafe short ldv_write(short handle, void* buffer, short length);
 
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [DllImport("ldv32.dll")]
     public static extern unsafe short ldv_read(short handle, void* buffer, short length);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
+    [DllImport("kernel32.dll")]
     public static extern unsafe uint WaitForSingleObject(void* handle, uint milliseconds);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
+    [DllImport("kernel32.dll")]
     public static extern unsafe int CloseHandle(void* handle);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
+    [DllImport("ldv32.dll")]
     public static extern unsafe short ldv_open(sbyte* deviceName, short* handle);
 
     [SpecialName]
@@ -840,5 +857,137 @@ internal partial class Module
     public static unsafe void OnResponse(CZProtocol* c, _tCOM_RESPONSE_PARAM* rsp)
     {
         ps(*(int*)((nint)c + 16), rsp);
+    }
+
+    /// <summary>
+    /// Builds the application object: the CStrings at +64 and +68 hold the paths of the work copy
+    /// of the software image being downloaded and of the index of the last log download.
+    /// </summary>
+    public static unsafe CPTEApp* ConstructApp(CPTEApp* c)
+    {
+        string[] paths = { "VALTAVO_DL.BIN", "VALTAVO_LOG.IDX" };
+        for (int i = 0; i < 2; i++)
+        {
+            IntPtr path = Marshal.StringToHGlobalAnsi(System.IO.Path.Combine(System.IO.Path.GetTempPath(), paths[i]));
+            ConstructFromString((d*)((byte*)c + 64 + 4 * i), (sbyte*)path);
+            Marshal.FreeHGlobal(path);
+        }
+        return c;
+    }
+
+    /// <summary>
+    /// Releases the two CStrings that ConstructApp built.
+    /// </summary>
+    public static unsafe void oq(CPTEApp* c)
+    {
+        Release((CStringData*)((nint)(*(int*)((byte*)c + 64)) - 16));
+        Release((CStringData*)((nint)(*(int*)((byte*)c + 68)) - 16));
+    }
+
+    /// <summary>
+    /// Drops one reference; the last one frees the buffer.
+    /// </summary>
+    public static unsafe void Release(CStringData* data)
+    {
+        if (--*(int*)((nint)data + 12) <= 0)
+        {
+            free(data);
+        }
+    }
+
+    /// <summary>
+    /// A new, unshared buffer for nLength characters, holding the empty string.
+    /// </summary>
+    public static unsafe CStringData* Allocate(int nLength)
+    {
+        CStringData* data = (CStringData*)malloc((uint)(16 + nLength + 1));
+        if (data == null)
+        {
+            ThrowOutOfMemory();
+        }
+        *(int*)data = 0;
+        *(int*)((nint)data + 4) = 0;
+        *(int*)((nint)data + 8) = nLength;
+        *(int*)((nint)data + 12) = 1;
+        *(sbyte*)((nint)data + 16) = 0;
+        return data;
+    }
+
+    /// <summary>
+    /// Moves c to a buffer of its own for nLength characters, keeping as much of the content as
+    /// fits, and releases the one it shared.
+    /// </summary>
+    public static unsafe void nf(t* c, int nLength)
+    {
+        CStringData* old = (CStringData*)((nint)(*(int*)c) - 16);
+        CStringData* data = Allocate(nLength);
+        int length = Math.Min(*(int*)((nint)old + 4), nLength);
+        Buffer.MemoryCopy((void*)((nint)old + 16), (void*)((nint)data + 16), nLength + 1, length + 1);
+        *(int*)((nint)data + 4) = length;
+        Release(old);
+        *(int*)c = (int)((nint)data + 16);
+    }
+
+    /// <summary>
+    /// Grows an unshared buffer to nLength characters. The content moves to a new buffer as in
+    /// nf, and the old one, held by c alone, is freed.
+    /// </summary>
+    public static unsafe void ni(t* c, int nLength)
+    {
+        nf(c, nLength);
+    }
+
+    /// <summary>
+    /// Shares the buffer with one more holder.
+    /// </summary>
+    public static unsafe CStringData* nl(CStringData* data)
+    {
+        ++*(int*)((nint)data + 12);
+        return data;
+    }
+
+    /// <summary>
+    /// Sets the string to nLength characters from pszSrc. A CString that holds no buffer yet
+    /// (a zeroed one, as Module.@new gives) gets one first.
+    /// </summary>
+    public static unsafe void np(t* c, sbyte* pszSrc, int nLength)
+    {
+        if (*(int*)c == 0)
+        {
+            *(int*)c = (int)((nint)Allocate(nLength) + 16);
+        }
+        Buffer.MemoryCopy(pszSrc, GetBuffer(c, nLength), nLength + 1, nLength);
+        nw(c, nLength);
+    }
+
+    /// <summary>
+    /// Cuts the string to nLength characters.
+    /// </summary>
+    public static unsafe void nw(t* c, int nLength)
+    {
+        *(int*)((nint)(*(int*)c) - 12) = nLength;
+        *(sbyte*)((nint)(*(int*)c) + nLength) = 0;
+    }
+
+    /// <summary>
+    /// Copies the store's image for ptn (unit code in the low byte, type above it: 0 APP.BIN,
+    /// 1 BOOT.BIN, 2 DATA.BIN, in Soft\UNIT beside the program) to the work file at CPTEApp +64
+    /// and returns its size; 0 when there is no image.
+    /// </summary>
+    public static unsafe int pz(int ptn)
+    {
+        string image = StoreImagePath(ptn);
+        if (!System.IO.File.Exists(image))
+        {
+            return 0;
+        }
+        System.IO.File.Copy(image, new string(GetString((t*)((byte*)VALTAVO.VALTAVOMain.pApp + 64))), true);
+        return (int)new System.IO.FileInfo(image).Length;
+    }
+
+    public static string StoreImagePath(int ptn)
+    {
+        string[] names = { "APP.BIN", "BOOT.BIN", "DATA.BIN" };
+        return System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Soft", CConstCommPID.UnitName(ptn & 255), names[ptn >> 8]);
     }
 }

@@ -89,6 +89,116 @@ namespace VALTAVO
 		public bool NoPeriodicSendFlag{ get{ return mNoPeriodicSendFlag; }  set{ mNoPeriodicSendFlag = value; } }
 		public bool WibuPresence{ get{ return mWibuPresence; } set{ mWibuPresence = value; } }
 
+		[STAThread]
+		static void Main()
+		{
+			Application.Run(new VALTAVOMain());
+		}
+
+		unsafe public VALTAVOMain()
+		{
+			InitializeComponent();
+
+			pApp = Module.ConstructApp((CPTEApp*)Module.@new(72));
+			pComManage = Module.ConstructComManage(pApp, new ResponseDelegate(ReceiveResponse));
+
+			mMainMenu = new FMainMenu(this);
+			mMonitoring = new FMonitoring(this);
+			mOtherMainte = new FOtherMainte(this);
+			mSoftVer = new FSoftVer(this);
+			mOtherAdmin = new FOtherAdmin(this);
+			mHist = new FLogView(this, LogType.HistoricalData);
+			mViewFile = new FLogView(this, LogType.ViewData);
+			mLogSelect = new FLogSelect(this);
+			mSTestSelect = new FSTestSelect(this);
+			mSTestDL = new FLogView(this, LogType.SelfTestDownload);
+			mSoftDLfromVALTAVO = new FSoftDLfromVALTAVO(this);
+			mAddToSW = new FAddToSW(this);
+			mVisualTest = new FVisualTest(this);
+			mPatternTest = new FPatternTest(this);
+			mSoftDownSelect = new FSoftDownSelect(this);
+			mCRC = new FCRC(this);
+			mChildren = new FChildBaseForm[] { mMainMenu, mMonitoring, mOtherMainte, mSoftVer, mOtherAdmin,
+				mHist, mViewFile, mLogSelect, mSTestSelect, mSTestDL, mSoftDLfromVALTAVO, mAddToSW,
+				mVisualTest, mPatternTest, mSoftDownSelect, mCRC };
+
+			dlgtReceiveResponse = new CommonDelegate(ReceiveResponse2);
+		}
+
+		/// <summary>
+		/// Passes the request to the units; false when it could not be sent.
+		/// </summary>
+		unsafe public bool SendRequest (_tCOM_REQUEST_PARAM *request)
+		{
+			mCnctSendingFlag = true;
+			if(Module.SendRequest(pComManage, request))
+			{
+				return true;
+			}
+			mCnctSendingFlag = false;
+			return false;
+		}
+
+		/// <summary>
+		/// Runs on the UI thread (Invoke waits, so mRsp stays valid) and hands mRsp to the screen
+		/// of its command. A final answer, other than one of the download, ends the sending.
+		/// </summary>
+		unsafe public void ReceiveResponse2 ()
+		{
+			if(InvokeRequired)
+			{
+				Invoke(dlgtReceiveResponse);
+				return;
+			}
+
+			if(mRsp->status != 1 && mRsp->command < 14)
+			{
+				mCnctSendingFlag = false;
+			}
+
+			switch(mRsp->command)
+			{
+				case 1:
+					mMainMenu.ReceiveResponse(mRsp);
+					break;
+				case 2:
+					mMonitoring.ReceiveResponse(mRsp);
+					break;
+				case 3:
+				case 4:
+					if(mActiveChild == Child.SoftDLfromVALTAVO)
+						mSoftDLfromVALTAVO.ReceiveResponse(mRsp);
+					else
+						mSoftVer.ReceiveResponse(mRsp);
+					break;
+				case 5:
+					mHist.ReceiveResponse(mRsp);
+					break;
+				case 6:
+					mSTestDL.ReceiveResponse(mRsp);
+					break;
+				case 7:
+					mPatternTest.ReceiveResponse(mRsp);
+					break;
+				default:
+					mSoftDLfromVALTAVO.ReceiveResponse2(mRsp);
+					break;
+			}
+		}
+
+		/// <summary>
+		/// Opens the help file beside the program with the desktop's opener, unless the viewer
+		/// opened before is still there.
+		/// </summary>
+		public void showHelpFile ()
+		{
+			if(mHelpProcess != null && !mHelpProcess.HasExited)
+			{
+				return;
+			}
+			mHelpProcess = System.Diagnostics.Process.Start(Path.Combine(Application.StartupPath, "VALTAVOHelp.txt"));
+		}
+
 		/// <summary>
 		/// The async state must be the CommonDelegate that was started, because EndInvoke is called
 		/// on it to finish the call and release its resources.
@@ -277,7 +387,7 @@ namespace VALTAVO
 
 
 			// The handle is closed at once, so only the key's presence is recorded.
-			hWkb = Module.WkbOpen2(1, 0x106, 0, 0x912, 9786709, 0);
+			hWkb = Module.WkbOpen2((HWKBSYSTEM__*)1, 0x106, null, 0x912, 9786709, null);
 
 			if(hWkb == null)
 			{
@@ -595,8 +705,8 @@ namespace VALTAVO
 			{
 				// The file paths are read from pApp, so the files are deleted before pApp is
 				// freed. A failed delete is ignored so that shutdown goes on.
-				System.IO.File.Delete(new string(Module.nn((ATL.t*)((byte*)pApp + 64))));
-				System.IO.File.Delete(new string(Module.nn((ATL.t*)((byte*)pApp + 68))));
+				System.IO.File.Delete(new string(Module.GetString((ATL.t*)((byte*)pApp + 64))));
+				System.IO.File.Delete(new string(Module.GetString((ATL.t*)((byte*)pApp + 68))));
 			}
 			catch(Exception)
 			{

@@ -146,6 +146,78 @@ namespace VALTAVO.Logs
             date = MakeDateString(data, 1);
             time = MakeTimeString(data, 5);
         }
+        /// <summary>
+        /// Reads a file that SaveLogs wrote and returns its records from begin on, formatted as
+        /// GetLogs formats them. A file of another form throws a FormatException.
+        /// </summary>
+        public string[] GetLogs_Txt(string fileName, int begin)
+        {
+            string[] lines = File.ReadAllLines(fileName);
+            string[] header = (lines.Length > 0) ? lines[0].Split(',') : new string[0];
+            int count;
+
+            if (header.Length < 4 || !int.TryParse(header[1], out count) || count != lines.Length - 1)
+            {
+                throw new FormatException(Path.GetFileName(fileName) + " is not a log file.");
+            }
+            logTypeString = header[0];
+            date = header[2];
+            time = header[3];
+            equip = (header.Length > 4) ? header[4] : null;
+            logs = new LogFileRecord[count + 1];
+            logCount = 0;
+            for (int i = 1; i <= count; i++)
+            {
+                string[] f = lines[i].Split(',');
+                if (f.Length != 6)
+                {
+                    throw new FormatException(Path.GetFileName(fileName) + " is not a log file.");
+                }
+                logs[logCount++] = new LogFileRecord { location = f[0], sequencialNo = f[1], date = f[2], time = f[3], description = f[4], condition = f[5] };
+            }
+            return GetLogs(begin, logCount - begin);
+        }
+
+        /// <summary>
+        /// Adds the 30-byte records of a response: number (2, high first), date (4), time (3),
+        /// condition (1: 0 gives conditions[0], any other conditions[1]), description (20). The
+        /// unit becomes the log's equipment. Returns the new records' lines.
+        /// </summary>
+        unsafe protected string[] AddRecords(void* rsp, int length, string[] conditions)
+        {
+            _tCOM_RESPONSE_PARAM* response = (_tCOM_RESPONSE_PARAM*)rsp;
+            int begin = logCount;
+
+            equip = VALTAVO.Communication.CConstCommPID.UnitName(response->unit);
+            for (byte* r = response->data; r + 30 <= response->data + length; r += 30)
+            {
+                if (logCount == logs.Length)
+                {
+                    Array.Resize(ref logs, logs.Length * 2);
+                }
+                logs[logCount++] = new LogFileRecord
+                {
+                    location = equip,
+                    sequencialNo = string.Format("{0:0000}", r[0] << 8 | r[1]),
+                    date = MakeDateString(r + 2),
+                    time = MakeTimeString(r + 6),
+                    condition = conditions[r[9] == 0 ? 0 : 1],
+                    description = System.Text.Encoding.ASCII.GetString(r + 10, 20).TrimEnd()
+                };
+            }
+            return GetLogs(begin, logCount - begin);
+        }
+
+        unsafe protected string MakeDateString(byte[] data, int offset)
+        {
+            fixed (byte* p = &data[offset]) { return MakeDateString(p); }
+        }
+
+        unsafe protected string MakeTimeString(byte[] data, int offset)
+        {
+            fixed (byte* p = &data[offset]) { return MakeTimeString(p); }
+        }
+
         unsafe protected string MakeDateString(byte* dateData)
         {
             // The year is two bytes, high byte first, so bytes 7 and 208 give 7*256+208 = 2000.
@@ -164,6 +236,18 @@ namespace VALTAVO.Logs
     public partial class HistoricalLogData : LogData
     {
         private string equipCode = null;
+
+        public HistoricalLogData()
+        {
+            logTypeString = "HISTORICAL";
+            logs = new LogFileRecord[100];
+        }
+
+        unsafe public override string[] SetLogs(void* rsp, int length)
+        {
+            return AddRecords(rsp, length, new string[] { "RECOVERED", "OCCURRED" });
+        }
+
         /// <summary>
         /// The self-test header has the same fields but leaves out equip.
         /// </summary>
@@ -181,6 +265,18 @@ namespace VALTAVO.Logs
     public partial class SelfTestLogData : LogData
     {
         private string equipCode = null;
+
+        public SelfTestLogData(VALTAVO.LogType logType)
+        {
+            logTypeString = "SELFTEST";
+            logs = new LogFileRecord[100];
+        }
+
+        unsafe public override string[] SetLogs(void* rsp, int length)
+        {
+            return AddRecords(rsp, length, new string[] { "OK", "NG" });
+        }
+
         public override string MakeHeader()
         {
             string ret = string.Format("{0},{1},{2}",
