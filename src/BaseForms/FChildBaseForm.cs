@@ -45,6 +45,7 @@ namespace BaseForms
 			this.BackColor = System.Drawing.SystemColors.Desktop;
 			this.ClientSize = new System.Drawing.Size(834, 671);
 			this.Name = "FChildBaseForm";
+			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.ResumeLayout(false);
 		}
 	}
