@@ -196,7 +196,7 @@ namespace VALTAVO
 			{
 				return;
 			}
-			mHelpProcess = System.Diagnostics.Process.Start(Path.Combine(Application.StartupPath, "VALTAVOHelp.txt"));
+			mHelpProcess = System.Diagnostics.Process.Start("xdg-open", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VALTAVOHelp.txt") + "\"");
 		}
 
 		/// <summary>
