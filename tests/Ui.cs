@@ -50,11 +50,7 @@ namespace VALTAVO.Tests
 			{
 				if (form.GetType().Name != "MessageBoxForm")
 					continue;
-				string text = "";
-				foreach (FieldInfo field in form.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-					if (field.FieldType == typeof(string))
-						text += field.GetValue(form) + "|";
-				Messages.Add(text);
+				Messages.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
 				form.Close();
 			}
 		}
