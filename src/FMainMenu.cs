@@ -162,9 +162,9 @@ namespace VALTAVO
 			this.Label1.BackColor = System.Drawing.SystemColors.HotTrack;
 			this.Label1.Font = new System.Drawing.Font("Microsoft Sans Serif", 15.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			this.Label1.ForeColor = System.Drawing.SystemColors.Info;
-			this.Label1.Location = new System.Drawing.Point(16, 16);
+			this.Label1.Location = new System.Drawing.Point(8, 16);
 			this.Label1.Name = "Label1";
-			this.Label1.Size = new System.Drawing.Size(256, 32);
+			this.Label1.Size = new System.Drawing.Size(148, 32);
 			this.Label1.Text = "MAIN MENU";
 			// 
 			// grpbx_Connect
@@ -181,16 +181,16 @@ namespace VALTAVO
 			this.grpbx_Connect.Controls.Add(this.lamp_EDS);
 			this.grpbx_Connect.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			this.grpbx_Connect.ForeColor = System.Drawing.SystemColors.ControlLightLight;
-			this.grpbx_Connect.Location = new System.Drawing.Point(16, 64);
+			this.grpbx_Connect.Location = new System.Drawing.Point(8, 64);
 			this.grpbx_Connect.Name = "grpbx_Connect";
-			this.grpbx_Connect.Size = new System.Drawing.Size(256, 168);
+			this.grpbx_Connect.Size = new System.Drawing.Size(148, 168);
 			this.grpbx_Connect.Text = "Connection";
 			// 
 			// lbl_IIS1
 			// 
-			this.lbl_IIS1.Location = new System.Drawing.Point(16, 24);
+			this.lbl_IIS1.Location = new System.Drawing.Point(8, 24);
 			this.lbl_IIS1.Name = "lbl_IIS1";
-			this.lbl_IIS1.Size = new System.Drawing.Size(64, 24);
+			this.lbl_IIS1.Size = new System.Drawing.Size(40, 24);
 			this.lbl_IIS1.Text = "IIS1";
 			this.lbl_IIS1.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// 
@@ -198,17 +198,17 @@ namespace VALTAVO
 			// 
 			this.lamp_IIS1.BackColor = System.Drawing.Color.Gray;
 			this.lamp_IIS1.ForeColor = System.Drawing.Color.Black;
-			this.lamp_IIS1.Location = new System.Drawing.Point(88, 24);
+			this.lamp_IIS1.Location = new System.Drawing.Point(52, 24);
 			this.lamp_IIS1.Name = "lamp_IIS1";
-			this.lamp_IIS1.Size = new System.Drawing.Size(144, 24);
+			this.lamp_IIS1.Size = new System.Drawing.Size(88, 24);
 			this.lamp_IIS1.Text = "----";
 			this.lamp_IIS1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 			// 
 			// lbl_IIS2
 			// 
-			this.lbl_IIS2.Location = new System.Drawing.Point(16, 52);
+			this.lbl_IIS2.Location = new System.Drawing.Point(8, 52);
 			this.lbl_IIS2.Name = "lbl_IIS2";
-			this.lbl_IIS2.Size = new System.Drawing.Size(64, 24);
+			this.lbl_IIS2.Size = new System.Drawing.Size(40, 24);
 			this.lbl_IIS2.Text = "IIS2";
 			this.lbl_IIS2.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// 
@@ -216,17 +216,17 @@ namespace VALTAVO
 			// 
 			this.lamp_IIS2.BackColor = System.Drawing.Color.Gray;
 			this.lamp_IIS2.ForeColor = System.Drawing.Color.Black;
-			this.lamp_IIS2.Location = new System.Drawing.Point(88, 52);
+			this.lamp_IIS2.Location = new System.Drawing.Point(52, 52);
 			this.lamp_IIS2.Name = "lamp_IIS2";
-			this.lamp_IIS2.Size = new System.Drawing.Size(144, 24);
+			this.lamp_IIS2.Size = new System.Drawing.Size(88, 24);
 			this.lamp_IIS2.Text = "----";
 			this.lamp_IIS2.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 			// 
 			// lbl_SDS1
 			// 
-			this.lbl_SDS1.Location = new System.Drawing.Point(16, 80);
+			this.lbl_SDS1.Location = new System.Drawing.Point(8, 80);
 			this.lbl_SDS1.Name = "lbl_SDS1";
-			this.lbl_SDS1.Size = new System.Drawing.Size(64, 24);
+			this.lbl_SDS1.Size = new System.Drawing.Size(40, 24);
 			this.lbl_SDS1.Text = "SDS1";
 			this.lbl_SDS1.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// 
@@ -234,17 +234,17 @@ namespace VALTAVO
 			// 
 			this.lamp_SDS1.BackColor = System.Drawing.Color.Gray;
 			this.lamp_SDS1.ForeColor = System.Drawing.Color.Black;
-			this.lamp_SDS1.Location = new System.Drawing.Point(88, 80);
+			this.lamp_SDS1.Location = new System.Drawing.Point(52, 80);
 			this.lamp_SDS1.Name = "lamp_SDS1";
-			this.lamp_SDS1.Size = new System.Drawing.Size(144, 24);
+			this.lamp_SDS1.Size = new System.Drawing.Size(88, 24);
 			this.lamp_SDS1.Text = "----";
 			this.lamp_SDS1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 			// 
 			// lbl_SDS2
 			// 
-			this.lbl_SDS2.Location = new System.Drawing.Point(16, 108);
+			this.lbl_SDS2.Location = new System.Drawing.Point(8, 108);
 			this.lbl_SDS2.Name = "lbl_SDS2";
-			this.lbl_SDS2.Size = new System.Drawing.Size(64, 24);
+			this.lbl_SDS2.Size = new System.Drawing.Size(40, 24);
 			this.lbl_SDS2.Text = "SDS2";
 			this.lbl_SDS2.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// 
@@ -252,17 +252,17 @@ namespace VALTAVO
 			// 
 			this.lamp_SDS2.BackColor = System.Drawing.Color.Gray;
 			this.lamp_SDS2.ForeColor = System.Drawing.Color.Black;
-			this.lamp_SDS2.Location = new System.Drawing.Point(88, 108);
+			this.lamp_SDS2.Location = new System.Drawing.Point(52, 108);
 			this.lamp_SDS2.Name = "lamp_SDS2";
-			this.lamp_SDS2.Size = new System.Drawing.Size(144, 24);
+			this.lamp_SDS2.Size = new System.Drawing.Size(88, 24);
 			this.lamp_SDS2.Text = "----";
 			this.lamp_SDS2.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 			// 
 			// lbl_EDS
 			// 
-			this.lbl_EDS.Location = new System.Drawing.Point(16, 136);
+			this.lbl_EDS.Location = new System.Drawing.Point(8, 136);
 			this.lbl_EDS.Name = "lbl_EDS";
-			this.lbl_EDS.Size = new System.Drawing.Size(64, 24);
+			this.lbl_EDS.Size = new System.Drawing.Size(40, 24);
 			this.lbl_EDS.Text = "EDS";
 			this.lbl_EDS.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// 
@@ -270,61 +270,61 @@ namespace VALTAVO
 			// 
 			this.lamp_EDS.BackColor = System.Drawing.Color.Gray;
 			this.lamp_EDS.ForeColor = System.Drawing.Color.Black;
-			this.lamp_EDS.Location = new System.Drawing.Point(88, 136);
+			this.lamp_EDS.Location = new System.Drawing.Point(52, 136);
 			this.lamp_EDS.Name = "lamp_EDS";
-			this.lamp_EDS.Size = new System.Drawing.Size(144, 24);
+			this.lamp_EDS.Size = new System.Drawing.Size(88, 24);
 			this.lamp_EDS.Text = "----";
 			this.lamp_EDS.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 			// 
 			// Label2
 			// 
 			this.Label2.ForeColor = System.Drawing.SystemColors.ControlLightLight;
-			this.Label2.Location = new System.Drawing.Point(16, 248);
+			this.Label2.Location = new System.Drawing.Point(8, 248);
 			this.Label2.Name = "Label2";
-			this.Label2.Size = new System.Drawing.Size(256, 20);
+			this.Label2.Size = new System.Drawing.Size(148, 20);
 			this.Label2.Text = "Function";
 			// 
 			// lbl_Function
 			// 
 			this.lbl_Function.BackColor = System.Drawing.SystemColors.Info;
-			this.lbl_Function.Location = new System.Drawing.Point(16, 268);
+			this.lbl_Function.Location = new System.Drawing.Point(8, 268);
 			this.lbl_Function.Name = "lbl_Function";
-			this.lbl_Function.Size = new System.Drawing.Size(256, 48);
+			this.lbl_Function.Size = new System.Drawing.Size(148, 64);
 			// 
 			// Label3
 			// 
 			this.Label3.ForeColor = System.Drawing.SystemColors.ControlLightLight;
-			this.Label3.Location = new System.Drawing.Point(16, 328);
+			this.Label3.Location = new System.Drawing.Point(8, 344);
 			this.Label3.Name = "Label3";
-			this.Label3.Size = new System.Drawing.Size(256, 20);
+			this.Label3.Size = new System.Drawing.Size(148, 20);
 			this.Label3.Text = "Log";
 			// 
 			// lbl_LogStatus
 			// 
 			this.lbl_LogStatus.BackColor = System.Drawing.SystemColors.Info;
-			this.lbl_LogStatus.Location = new System.Drawing.Point(16, 348);
+			this.lbl_LogStatus.Location = new System.Drawing.Point(8, 364);
 			this.lbl_LogStatus.Name = "lbl_LogStatus";
-			this.lbl_LogStatus.Size = new System.Drawing.Size(256, 24);
+			this.lbl_LogStatus.Size = new System.Drawing.Size(148, 24);
 			this.lbl_LogStatus.Text = "----";
 			// 
 			// Label4
 			// 
 			this.Label4.ForeColor = System.Drawing.SystemColors.ControlLightLight;
-			this.Label4.Location = new System.Drawing.Point(16, 384);
+			this.Label4.Location = new System.Drawing.Point(8, 400);
 			this.Label4.Name = "Label4";
-			this.Label4.Size = new System.Drawing.Size(256, 20);
+			this.Label4.Size = new System.Drawing.Size(148, 20);
 			this.Label4.Text = "Licence key";
 			// 
 			// lbl_Wibu
 			// 
 			this.lbl_Wibu.BackColor = System.Drawing.SystemColors.Info;
-			this.lbl_Wibu.Location = new System.Drawing.Point(16, 404);
+			this.lbl_Wibu.Location = new System.Drawing.Point(8, 420);
 			this.lbl_Wibu.Name = "lbl_Wibu";
-			this.lbl_Wibu.Size = new System.Drawing.Size(256, 24);
+			this.lbl_Wibu.Size = new System.Drawing.Size(148, 24);
 			// 
 			// FMainMenu
 			// 
-			this.ClientSize = new System.Drawing.Size(288, 671);
+			this.ClientSize = new System.Drawing.Size(164, 671);
 			this.Controls.Add(this.lbl_Wibu);
 			this.Controls.Add(this.Label4);
 			this.Controls.Add(this.lbl_LogStatus);
