@@ -62,17 +62,6 @@ int SetEvent(void *handle)
 	return e != NULL;
 }
 
-int ResetEvent(void *handle)
-{
-	struct event *e;
-	pthread_mutex_lock(&lock);
-	e = get(handle);
-	if (e != NULL)
-		e->signaled = 0;
-	pthread_mutex_unlock(&lock);
-	return e != NULL;
-}
-
 unsigned int WaitForSingleObject(void *handle, unsigned int ms)
 {
 	struct timespec until;

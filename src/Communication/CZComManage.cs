@@ -91,8 +91,7 @@ internal partial class Module
 
 	/// <summary>
 	/// Builds the communication objects, opens the LonWorks interface and starts the receive
-	/// thread that hands every answer to handler. The interface's name comes from the setting
-	/// LDV_DEVICE, LON1 by default.
+	/// thread that hands every answer to handler.
 	/// </summary>
 	public static unsafe CZComManage* ConstructComManage(CPTEApp* app, ResponseDelegate handler)
 	{
@@ -117,7 +116,7 @@ internal partial class Module
 
 		*(short*)((nint)main + 9) = -1;
 		*(int*)main = (int)CreateEventA(null, 0, 0, null);
-		IntPtr name = Marshal.StringToHGlobalAnsi(Environment.GetEnvironmentVariable("LDV_DEVICE") ?? "LON1");
+		IntPtr name = Marshal.StringToHGlobalAnsi("LON1");
 		if (ldv_open((sbyte*)name, &handle) == 0)
 		{
 			*(short*)((nint)main + 9) = handle;
