@@ -100,7 +100,7 @@ namespace VALTAVO
 			InitializeComponent();
 
 			pApp = Module.ConstructApp((CPTEApp*)Module.@new(72));
-			pComManage = Module.ConstructComManage(pApp, new ResponseDelegate(ReceiveResponse));
+			pComManage = Module.ConstructComManage(new ResponseDelegate(ReceiveResponse));
 
 			mMainMenu = new FMainMenu(this);
 			mMonitoring = new FMonitoring(this);

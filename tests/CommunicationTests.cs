@@ -83,7 +83,7 @@ namespace VALTAVO.Tests
 					a[4 + i] = rsp->data[i];
 				answers.Add(a);
 			};
-			com = Module.ConstructComManage(null, handler);
+			com = Module.ConstructComManage(handler);
 		}
 
 		public void Dispose()

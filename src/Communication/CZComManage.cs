@@ -93,7 +93,7 @@ internal partial class Module
 	/// Builds the communication objects, opens the LonWorks interface and starts the receive
 	/// thread that hands every answer to handler.
 	/// </summary>
-	public static unsafe CZComManage* ConstructComManage(CPTEApp* app, ResponseDelegate handler)
+	public static unsafe CZComManage* ConstructComManage(ResponseDelegate handler)
 	{
 		CZComManage* c = (CZComManage*)@new(8);
 		CZComMain* main = (CZComMain*)@new(16);
