@@ -74,6 +74,7 @@ namespace VALTAVO
 		private bool					mNoPeriodicSendFlag = false;
 		public CommonDelegate			dlgtReceiveResponse = null;
 		unsafe private _tCOM_RESPONSE_PARAM	*mRsp;
+		private ManualResetEvent		mClosing = new ManualResetEvent(false);
 
 		int		mMenuHeight;
 		int		mMenuWidth;
@@ -140,14 +141,19 @@ namespace VALTAVO
 		}
 
 		/// <summary>
-		/// Runs on the UI thread (Invoke waits, so mRsp stays valid) and hands mRsp to the screen
-		/// of its command. A final answer, other than one of the download, ends the sending.
+		/// Runs on the UI thread (the receive thread waits, so mRsp stays valid) and hands mRsp to
+		/// the screen of its command. A final answer, other than one of the download, ends the
+		/// sending. Once the window closes, the receive thread waits no more and answers are dropped.
 		/// </summary>
 		unsafe public void ReceiveResponse2 ()
 		{
 			if(InvokeRequired)
 			{
-				Invoke(dlgtReceiveResponse);
+				WaitHandle.WaitAny(new WaitHandle[] { BeginInvoke(dlgtReceiveResponse).AsyncWaitHandle, mClosing });
+				return;
+			}
+			if(mClosing.WaitOne(0))
+			{
 				return;
 			}
 
@@ -697,6 +703,7 @@ namespace VALTAVO
 
 		unsafe protected override void OnClosing (System.ComponentModel.CancelEventArgs e)
 		{
+			mClosing.Set();
 			// Children close first, while pApp and pComManage are still alive.
 			for(int i = 0; i < 16; ++i)
 				mChildren[i].Close();

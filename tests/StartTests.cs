@@ -1,8 +1,12 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Windows.Forms;
 using ATL;
+using Label = System.Windows.Forms.Label;
 using Xunit;
 
 namespace VALTAVO.Tests
@@ -43,18 +47,31 @@ namespace VALTAVO.Tests
 		}
 
 		[Fact]
-		public unsafe void ExitDeletesTheWorkFiles()
+		public unsafe void ExitWithAnAnswerWaitingDeletesTheWorkFilesAndEndsTheReceiveThread()
 		{
 			VALTAVOMain main = Ui.Start();
 			string image = new string(Module.GetString((t*)((byte*)VALTAVOMain.pApp + 64)));
 			string index = new string(Module.GetString((t*)((byte*)VALTAVOMain.pApp + 68)));
 			File.WriteAllText(image, "image");
 			File.WriteAllText(index, "index");
+			DynamicMethod read = new DynamicMethod("pComManage", typeof(IntPtr), new[] { typeof(VALTAVOMain) }, typeof(VALTAVOMain), true);
+			ILGenerator il = read.GetILGenerator();
+			il.Emit(OpCodes.Ldarg_0);
+			il.Emit(OpCodes.Ldfld, typeof(VALTAVOMain).GetField("pComManage", BindingFlags.NonPublic | BindingFlags.Instance));
+			il.Emit(OpCodes.Ret);
+			int comMain = *(int*)(IntPtr)read.Invoke(null, new object[] { main });
+			Thread receive = (Thread)GCHandle.FromIntPtr((IntPtr)(*(int*)((nint)comMain + 4))).Target;
 
+			// The close is queued first; a connect answer then waits for the window behind it.
 			Ui.Field<MenuItem>(main, "smnuExit").PerformClick();
+			while(!main.mCnctSendingFlag)
+				main.Timer500_Tick(null, EventArgs.Empty);
+			Thread.Sleep(300);
 			Assert.True(Ui.Pump(() => main.IsDisposed));
+			Ui.Wait(500);
 			Ui.Stop(main);
 
+			Assert.False(receive.IsAlive);
 			Assert.False(File.Exists(image));
 			Assert.False(File.Exists(index));
 		}

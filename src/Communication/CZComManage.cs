@@ -380,7 +380,7 @@ internal partial class Module
 
 		*(int*)((nint)main + 12) = 1;
 		SetEvent((void*)(nint)(*(int*)main));
-		((Thread)thread.Target).Join(1000);
+		((Thread)thread.Target).Join();
 		thread.Free();
 		ClosePort(main);
 		CloseHandle((void*)(nint)(*(int*)main));
