@@ -196,6 +196,7 @@ namespace VALTAVO
 			this.ListBox1.Items.Clear();
 			this.mParent.RefreshLogStatus(255);
 			this.mAborted = false;
+            this.mAnimation?.Dispose();
             this.mAnimation = new FAnimation(AnimationPattern.Download);
             if (!this.mParent.SendRequest(request))
 			{

@@ -298,6 +298,8 @@ namespace VALTAVO
 			// アクティブになったときにDownLoad開始  
 			parent.mCnctSendingFlag = true;
 			if ( init) {
+				// Activated again later (the user switching back) must not start it over.
+				init = false;
 				bool sendResult = false;
 				btnAbort.Enabled = false;
 				// A zero result skips every phase and aborts at once.
@@ -326,6 +328,7 @@ namespace VALTAVO
 				this.DialogResult = DialogResult.Abort;
 				// 使用者自身で画面から抹殺
 				this.Hide();
+				return;
 			}
 			// ﾀｲﾏ起動
 			timer1.Enabled = true;

@@ -979,6 +979,7 @@ namespace VALTAVO
 
 			fAbout = new FAbout();
 			fAbout.ShowDialog();
+			fAbout.Dispose();
 		}
 
 		private void mnuShowMenu_Click ( object sender, System.EventArgs e)

@@ -62,9 +62,19 @@ namespace VALTAVO.Tests
 			Assert.Contains("Select the software to download.", Ui.Messages);
 
 			downloadable.SelectedIndex = 0;
-			Ui.Find<Button>(screen, "btn_DLSlctSW").PerformClick();
-			Assert.Contains("Download completed: the unit's CRC check passed.", Ui.Messages);
 			Form progress = Ui.Field<Form>(screen, "mProgress");
+			bool switchedBack = false;
+			Ui.Tick += () =>
+			{
+				if (progress.Visible && Module.bFstSTSflg == 2 && !switchedBack)
+				{
+					switchedBack = true;
+					Ui.Call(progress, "OnActivated", EventArgs.Empty);
+				}
+			};
+			Ui.Find<Button>(screen, "btn_DLSlctSW").PerformClick();
+			Assert.True(switchedBack);
+			Assert.Contains("Download completed: the unit's CRC check passed.", Ui.Messages);
 			Assert.Equal("5000", Ui.Find<Label>(progress, "lblValue1").Text);
 			Assert.Equal("of 5000", Ui.Find<Label>(progress, "lblValue2").Text);
 

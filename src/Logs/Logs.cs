@@ -56,7 +56,7 @@ namespace VALTAVO.Logs
         /// </summary>
         public void SaveLogs(string fileName)
         {
-            StreamWriter streamWriter = new StreamWriter(File.Open(fileName, FileMode.Create));
+            using StreamWriter streamWriter = new StreamWriter(File.Open(fileName, FileMode.Create));
             string ret;
             LogFileRecord r;
             
