@@ -538,7 +538,7 @@ namespace VALTAVO
 				this.mLogData.SetLogs(response, response->length);
 				return;
 			}
-			string idxFile = new string(Module.GetString((ATL.t*)((byte*)VALTAVOMain.pApp + 68)));
+			string idxFile = new string(Module.GetString((ATL.CSimpleStringT*)((byte*)VALTAVOMain.pApp + 68)));
 			byte[] index = new byte[response->length];
 			System.Runtime.InteropServices.Marshal.Copy((IntPtr)response->data, index, 0, index.Length);
 			System.IO.File.WriteAllBytes(idxFile, index);

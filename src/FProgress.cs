@@ -80,7 +80,7 @@ namespace VALTAVO
 		/// record go into the start request.
 		/// </summary>
 		unsafe private void SetDownloadData(int ptn) {
-			byte[] image = System.IO.File.ReadAllBytes(new string(Module.GetString((ATL.t*)((byte*)VALTAVOMain.pApp + 64))));
+			byte[] image = System.IO.File.ReadAllBytes(new string(Module.GetString((ATL.CSimpleStringT*)((byte*)VALTAVOMain.pApp + 64))));
 			bytes = 0;
 			bytesMax = (uint)image.Length;
 			fixed(byte* p = image) {

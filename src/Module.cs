@@ -296,11 +296,11 @@ internal partial class Module
 
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    public static extern unsafe __POSITION* AddTailToStringList(CStringList* list, d* text);
+    public static extern unsafe __POSITION* AddTailToStringList(CStringList* list, CStringT* text);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int ReadStdioFileLine(CStdioFile* file, d* line);
+    public static extern unsafe int ReadStdioFileLine(CStdioFile* file, CStringT* line);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SpecialName]
@@ -469,7 +469,7 @@ internal partial class Module
     /// The string's header sits 16 bytes before its character data. The code reads the length at
     /// +4, the allocated size at +8 and the reference count at +12.
     /// </summary>
-    public static unsafe sbyte* GetBuffer(t* c, int nLength)
+    public static unsafe sbyte* GetBuffer(CSimpleStringT* c, int nLength)
     {
         CStringData* stringData = (CStringData*)((nint)(*(int*)c) - 16);
         // This ORs two differences and tests the sign, which is true when the reference count
@@ -486,7 +486,7 @@ internal partial class Module
     /// Makes the buffer writable and at least nLength characters long without losing the current
     /// content.
     /// </summary>
-    public static unsafe void PrepareWrite(t* c, int nLength)
+    public static unsafe void PrepareWrite(CSimpleStringT* c, int nLength)
     {
         int newLength;
         CStringData* stringData = (CStringData*)((nint)(*(int*)c) - 16);
@@ -498,11 +498,11 @@ internal partial class Module
         {
             nLength = currentLength;
         }
-        // A shared buffer is handed to nf instead of being grown in place, so other holders keep
+        // A shared buffer is handed to Fork instead of being grown in place, so other holders keep
         // their data.
         if (*(int*)((nint)stringData + 12) > 1)
         {
-            nf(c, nLength);
+            Fork(c, nLength);
         }
         else
         {
@@ -524,7 +524,7 @@ internal partial class Module
                 {
                     newLength = nLength;
                 }
-                ni(c, newLength);
+                Reallocate(c, newLength);
             }
         }
     }
@@ -538,26 +538,26 @@ internal partial class Module
     }
 
     /// <summary>
-    /// Points c at the character data 16 bytes past the header that nl returns for the source
-    /// string.
+    /// Points c at the character data 16 bytes past the header that CloneData returns for the
+    /// source string.
     /// </summary>
     [SpecialName]
-    public static unsafe t* CopyConstruct(t* c, t* strSrc)
+    public static unsafe CSimpleStringT* CopyConstruct(CSimpleStringT* c, CSimpleStringT* strSrc)
     {
-        *(int*)c = (int)((nint)nl((CStringData*)((nint)(*(int*)strSrc) - 16)) + 16);
+        *(int*)c = (int)((nint)CloneData((CStringData*)((nint)(*(int*)strSrc) - 16)) + 16);
         return c;
     }
 
-    public static unsafe sbyte* GetString(t* c)
+    public static unsafe sbyte* GetString(CSimpleStringT* c)
     {
         return (sbyte*)(*(int*)c);
     }
 
     /// <summary>
-    /// A null source counts as length 0, so np is always called with a valid length.
+    /// A null source counts as length 0, so SetString is always called with a valid length.
     /// </summary>
     [SpecialName]
-    public static unsafe d* ConstructFromString(d* c, sbyte* pszSrc)
+    public static unsafe CStringT* ConstructFromString(CStringT* c, sbyte* pszSrc)
     {
         int length;
 
@@ -569,14 +569,14 @@ internal partial class Module
         {
             length = 0;
         }
-        np((t*)c, pszSrc, length);
+        SetString((CSimpleStringT*)c, pszSrc, length);
         return c;
     }
 
     /// <summary>
     /// A null source counts as length 0 in the same way as ConstructFromString.
     /// </summary>
-    public static unsafe void SetString(t* c, sbyte* pszSrc)
+    public static unsafe void SetString(CSimpleStringT* c, sbyte* pszSrc)
     {
         int length;
         if (pszSrc != null)
@@ -587,16 +587,16 @@ internal partial class Module
         {
             length = 0;
         }
-        np(c, pszSrc, length);
+        SetString(c, pszSrc, length);
     }
 
     /// <summary>
     /// Walks the string one multibyte character at a time, so a trail byte is never tested as a
     /// space. It remembers where the last run of spaces began and forgets that position whenever a
-    /// non-space follows. For example, "  ab  " keeps its leading spaces and passes 4 to nw. A
-    /// string with no trailing space is left untouched.
+    /// non-space follows. For example, "  ab  " keeps its leading spaces and passes 4 to
+    /// SetLength. A string with no trailing space is left untouched.
     /// </summary>
-    public static unsafe d* TrimRight(d* c)
+    public static unsafe CStringT* TrimRight(CStringT* c)
     {
         sbyte* current;
         sbyte* trailingStart;
@@ -622,7 +622,7 @@ internal partial class Module
         }
         if (trailingStart != null)
         {
-            nw((t*)c, (int)(trailingStart - *(sbyte**)c));
+            SetLength((CSimpleStringT*)c, (int)(trailingStart - *(sbyte**)c));
         }
         return c;
     }
@@ -869,7 +869,7 @@ internal partial class Module
         for (int i = 0; i < 2; i++)
         {
             IntPtr path = Marshal.StringToHGlobalAnsi(System.IO.Path.Combine(System.IO.Path.GetTempPath(), paths[i]));
-            ConstructFromString((d*)((byte*)c + 64 + 4 * i), (sbyte*)path);
+            ConstructFromString((CStringT*)((byte*)c + 64 + 4 * i), (sbyte*)path);
             Marshal.FreeHGlobal(path);
         }
         return c;
@@ -917,7 +917,7 @@ internal partial class Module
     /// Moves c to a buffer of its own for nLength characters, keeping as much of the content as
     /// fits, and releases the one it shared.
     /// </summary>
-    public static unsafe void nf(t* c, int nLength)
+    public static unsafe void Fork(CSimpleStringT* c, int nLength)
     {
         CStringData* old = (CStringData*)((nint)(*(int*)c) - 16);
         CStringData* data = Allocate(nLength);
@@ -930,17 +930,17 @@ internal partial class Module
 
     /// <summary>
     /// Grows an unshared buffer to nLength characters. The content moves to a new buffer as in
-    /// nf, and the old one, held by c alone, is freed.
+    /// Fork, and the old one, held by c alone, is freed.
     /// </summary>
-    public static unsafe void ni(t* c, int nLength)
+    public static unsafe void Reallocate(CSimpleStringT* c, int nLength)
     {
-        nf(c, nLength);
+        Fork(c, nLength);
     }
 
     /// <summary>
     /// Shares the buffer with one more holder.
     /// </summary>
-    public static unsafe CStringData* nl(CStringData* data)
+    public static unsafe CStringData* CloneData(CStringData* data)
     {
         ++*(int*)((nint)data + 12);
         return data;
@@ -950,20 +950,20 @@ internal partial class Module
     /// Sets the string to nLength characters from pszSrc. A CString that holds no buffer yet
     /// (a zeroed one, as Module.@new gives) gets one first.
     /// </summary>
-    public static unsafe void np(t* c, sbyte* pszSrc, int nLength)
+    public static unsafe void SetString(CSimpleStringT* c, sbyte* pszSrc, int nLength)
     {
         if (*(int*)c == 0)
         {
             *(int*)c = (int)((nint)Allocate(nLength) + 16);
         }
         Buffer.MemoryCopy(pszSrc, GetBuffer(c, nLength), nLength + 1, nLength);
-        nw(c, nLength);
+        SetLength(c, nLength);
     }
 
     /// <summary>
     /// Cuts the string to nLength characters.
     /// </summary>
-    public static unsafe void nw(t* c, int nLength)
+    public static unsafe void SetLength(CSimpleStringT* c, int nLength)
     {
         *(int*)((nint)(*(int*)c) - 12) = nLength;
         *(sbyte*)((nint)(*(int*)c) + nLength) = 0;
@@ -981,7 +981,7 @@ internal partial class Module
         {
             return 0;
         }
-        System.IO.File.Copy(image, new string(GetString((t*)((byte*)VALTAVO.VALTAVOMain.pApp + 64))), true);
+        System.IO.File.Copy(image, new string(GetString((CSimpleStringT*)((byte*)VALTAVO.VALTAVOMain.pApp + 64))), true);
         return (int)new System.IO.FileInfo(image).Length;
     }
 

@@ -66,10 +66,10 @@ namespace ATL
 	/// CString: 4 bytes pointing at the character data, 16 bytes after its CStringData header.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
-	public struct t { }
+	public struct CSimpleStringT { }
 
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
-	public struct d { }
+	public struct CStringT { }
 
 	/// <summary>
 	/// Header of a CString buffer: manager at 0, length at 4, allocated length at 8, references

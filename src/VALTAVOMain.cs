@@ -712,8 +712,8 @@ namespace VALTAVO
 			{
 				// The file paths are read from pApp, so the files are deleted before pApp is
 				// freed. A failed delete is ignored so that shutdown goes on.
-				System.IO.File.Delete(new string(Module.GetString((ATL.t*)((byte*)pApp + 64))));
-				System.IO.File.Delete(new string(Module.GetString((ATL.t*)((byte*)pApp + 68))));
+				System.IO.File.Delete(new string(Module.GetString((ATL.CSimpleStringT*)((byte*)pApp + 64))));
+				System.IO.File.Delete(new string(Module.GetString((ATL.CSimpleStringT*)((byte*)pApp + 68))));
 			}
 			catch(Exception)
 			{

@@ -142,7 +142,7 @@ namespace VALTAVO.Tests
 			byte[] image = new byte[450];
 			for (int i = 0; i < image.Length; i++)
 				image[i] = (byte)(i * 7);
-			File.WriteAllBytes(new string(Module.GetString((t*)((byte*)VALTAVOMain.pApp + 64))), image);
+			File.WriteAllBytes(new string(Module.GetString((CSimpleStringT*)((byte*)VALTAVOMain.pApp + 64))), image);
 			ushort crc;
 			fixed (byte* p = image)
 				crc = Module.ComputeCrc16(p, (uint)image.Length, 0);

@@ -50,8 +50,8 @@ namespace VALTAVO.Tests
 		public unsafe void ExitWithAnAnswerWaitingDeletesTheWorkFilesAndEndsTheReceiveThread()
 		{
 			VALTAVOMain main = Ui.Start();
-			string image = new string(Module.GetString((t*)((byte*)VALTAVOMain.pApp + 64)));
-			string index = new string(Module.GetString((t*)((byte*)VALTAVOMain.pApp + 68)));
+			string image = new string(Module.GetString((CSimpleStringT*)((byte*)VALTAVOMain.pApp + 64)));
+			string index = new string(Module.GetString((CSimpleStringT*)((byte*)VALTAVOMain.pApp + 68)));
 			File.WriteAllText(image, "image");
 			File.WriteAllText(index, "index");
 			DynamicMethod read = new DynamicMethod("pComManage", typeof(IntPtr), new[] { typeof(VALTAVOMain) }, typeof(VALTAVOMain), true);
@@ -85,24 +85,24 @@ namespace VALTAVO.Tests
 		[Fact]
 		public unsafe void CStringKeepsTextGrowsAndShares()
 		{
-			d* s = (d*)Module.@new(4);
+			CStringT* s = (CStringT*)Module.@new(4);
 			IntPtr text = Marshal.StringToHGlobalAnsi("VALTAVO");
 			Module.ConstructFromString(s, (sbyte*)text);
-			Assert.Equal("VALTAVO", new string(Module.GetString((t*)s)));
-			Assert.True((long)Module.GetString((t*)s) < 0x100000000L);
+			Assert.Equal("VALTAVO", new string(Module.GetString((CSimpleStringT*)s)));
+			Assert.True((long)Module.GetString((CSimpleStringT*)s) < 0x100000000L);
 
-			t* copy = (t*)Module.@new(4);
-			Module.CopyConstruct(copy, (t*)s);
-			Assert.Equal((long)Module.GetString((t*)s), (long)Module.GetString(copy));
+			CSimpleStringT* copy = (CSimpleStringT*)Module.@new(4);
+			Module.CopyConstruct(copy, (CSimpleStringT*)s);
+			Assert.Equal((long)Module.GetString((CSimpleStringT*)s), (long)Module.GetString(copy));
 
 			// Writing to a shared string gives it a buffer of its own; the copy keeps the text.
 			IntPtr longer = Marshal.StringToHGlobalAnsi("PA-5 SIGN PORTABLE TEST EQUIPMENT");
-			Module.SetString((t*)s, (sbyte*)longer);
+			Module.SetString((CSimpleStringT*)s, (sbyte*)longer);
 			Assert.Equal("VALTAVO", new string(Module.GetString(copy)));
-			Assert.Equal("PA-5 SIGN PORTABLE TEST EQUIPMENT", new string(Module.GetString((t*)s)));
+			Assert.Equal("PA-5 SIGN PORTABLE TEST EQUIPMENT", new string(Module.GetString((CSimpleStringT*)s)));
 
-			Module.SetString((t*)s, null);
-			Assert.Equal("", new string(Module.GetString((t*)s)));
+			Module.SetString((CSimpleStringT*)s, null);
+			Assert.Equal("", new string(Module.GetString((CSimpleStringT*)s)));
 			Marshal.FreeHGlobal(text);
 			Marshal.FreeHGlobal(longer);
 		}

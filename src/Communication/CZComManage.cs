@@ -223,7 +223,7 @@ internal partial class Module
 	/// </summary>
 	public static unsafe void StartSequence(SeqSoftDownValtavo* c, int unit)
 	{
-		byte[] image = File.ReadAllBytes(new string(GetString((t*)((byte*)VALTAVO.VALTAVOMain.pApp + 64))));
+		byte[] image = File.ReadAllBytes(new string(GetString((CSimpleStringT*)((byte*)VALTAVO.VALTAVOMain.pApp + 64))));
 		if (*(int*)((nint)c + 24) != 0)
 		{
 			free((void*)(nint)(*(int*)((nint)c + 24)));
