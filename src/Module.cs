@@ -630,7 +630,7 @@ internal partial class Module
     /// <summary>
     /// The slot is zeroed after Free, so the freed handle value is not converted again later.
     /// </summary>
-    public static unsafe void FreeHandle(be* c)
+    public static unsafe void FreeHandle(gcroot* c)
     {
         GCHandle handle = (GCHandle)new IntPtr(*(int*)c);
         handle.Free();
@@ -641,7 +641,7 @@ internal partial class Module
     /// Frees memory only when the pointer is not the inline storage at offset 4, so small buffers
     /// are never passed to free.
     /// </summary>
-    public static unsafe void ReleaseTempBuffer(bi* c)
+    public static unsafe void ReleaseTempBuffer(CTempBuffer* c)
     {
         if (*(int*)c != (nint)c + 4)
         {
@@ -653,7 +653,7 @@ internal partial class Module
     /// Requests of up to 128 bytes use the storage inside the object, starting at offset 4. Larger
     /// requests go to the heap. The returned pointer is valid until ReleaseTempBuffer is called.
     /// </summary>
-    public static unsafe sbyte* AllocateTempBuffer(bi* c, uint nBytes)
+    public static unsafe sbyte* AllocateTempBuffer(CTempBuffer* c, uint nBytes)
     {
         if (nBytes > 128u)
         {
@@ -666,12 +666,12 @@ internal partial class Module
         return (sbyte*)(*(int*)c);
     }
 
-    public static unsafe void FreeTempBuffer(bi* c)
+    public static unsafe void FreeTempBuffer(CTempBuffer* c)
     {
         free((void*)(*(int*)c));
     }
 
-    public static unsafe void AllocateTempBufferOnHeap(bi* c, uint nBytes)
+    public static unsafe void AllocateTempBufferOnHeap(CTempBuffer* c, uint nBytes)
     {
         sbyte* buffer;
 
@@ -705,7 +705,7 @@ internal partial class Module
     /// must therefore contain a live handle.
     /// </summary>
     [SpecialName]
-    public static unsafe be* AssignHandle(be* c, be* r)
+    public static unsafe gcroot* AssignHandle(gcroot* c, gcroot* r)
     {
         GCHandle targetHandle;
         ResponseDelegate target;
@@ -722,7 +722,7 @@ internal partial class Module
     /// Returns the delegate held by the handle in c. The slot must hold a live handle, which
     /// FreeHandle no longer provides.
     /// </summary>
-    public static unsafe ResponseDelegate GetDelegate(be* c)
+    public static unsafe ResponseDelegate GetDelegate(gcroot* c)
     {
         GCHandle handle = (GCHandle)new IntPtr(*(int*)c);
         return (ResponseDelegate)handle.Target;

@@ -49,7 +49,7 @@ namespace VALTAVO.Communication
 
 	/// <summary>
 	/// +0 CZComMain, +4 unit, +8 command and +12 deadline of the request outstanding (command 0:
-	/// none), +16 response handler (be), +20 current entry, +24 one entry of 8 bytes for each
+	/// none), +16 response handler (gcroot), +20 current entry, +24 one entry of 8 bytes for each
 	/// command 0 to 18 (owner, timeout in 100 ms; 0 for an unknown command), +176 download
 	/// sequence.
 	/// </summary>
@@ -70,13 +70,13 @@ namespace VALTAVO.Communication
 	/// A GCHandle kept in 4 bytes.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Size = 4)]
-	public struct be { }
+	public struct gcroot { }
 
 	/// <summary>
 	/// Temporary buffer: pointer at 0, 128 bytes of inline storage from 4.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Size = 132)]
-	public struct bi { }
+	public struct CTempBuffer { }
 }
 
 internal partial class Module
@@ -98,7 +98,7 @@ internal partial class Module
 		CZComManage* c = (CZComManage*)@new(8);
 		CZComMain* main = (CZComMain*)@new(16);
 		CZProtocol* p = (CZProtocol*)@new(180);
-		be* h = (be*)@new(4);
+		gcroot* h = (gcroot*)@new(4);
 		short handle;
 		int[] timeouts = { 0, 10, 10, 10, 10, 10, 10, 10, 10, 0, 0, 0, 0, 0, 5, 5, 50, 0, 0 };
 
@@ -192,11 +192,11 @@ internal partial class Module
 	}
 
 	/// <summary>
-	/// Hands the response to the delegate held in the be at handler.
+	/// Hands the response to the delegate held in the gcroot at handler.
 	/// </summary>
 	public static unsafe void ps(int handler, _tCOM_RESPONSE_PARAM* rsp)
 	{
-		GetDelegate((be*)(nint)handler)(rsp);
+		GetDelegate((gcroot*)(nint)handler)(rsp);
 	}
 
 	/// <summary>
@@ -384,7 +384,7 @@ internal partial class Module
 		thread.Free();
 		ClosePort(main);
 		CloseHandle((void*)(nint)(*(int*)main));
-		FreeHandle((be*)(nint)(*(int*)((nint)p + 16)));
+		FreeHandle((gcroot*)(nint)(*(int*)((nint)p + 16)));
 		delete((void*)(nint)(*(int*)((nint)p + 16)));
 		if (*(int*)((nint)seq + 24) != 0)
 		{
