@@ -76,8 +76,8 @@ namespace VALTAVO
 			parent.mCnctSendingFlag = false;
 		}
 		/// <summary>
-		/// Reads the work copy of the image that Module.pz made: its size, CRC-16 and version
-		/// record go into the start request.
+		/// Reads the work copy of the image that Module.CopyImageToWorkFile made: its size, CRC-16
+		/// and version record go into the start request.
 		/// </summary>
 		unsafe private void SetDownloadData(int ptn) {
 			byte[] image = System.IO.File.ReadAllBytes(new string(Module.GetString((ATL.CSimpleStringT*)((byte*)VALTAVOMain.pApp + 64))));
@@ -303,7 +303,7 @@ namespace VALTAVO
 				bool sendResult = false;
 				btnAbort.Enabled = false;
 				// A zero result skips every phase and aborts at once.
-				if(Module.pz(parent.mFilePtn) != 0) {
+				if(Module.CopyImageToWorkFile(parent.mFilePtn) != 0) {
 					SetDownloadData(parent.mFilePtn);
 					if(Module.bFstSTSflg == 0) {	// ﾀﾞｳﾝﾛｰﾄﾞ開始?
 						System.Diagnostics.Trace.WriteLine((object)this, "SendSoftDownValtavoRequest - IN");

@@ -463,15 +463,15 @@ namespace VALTAVO
 
 			//取得対象名を記憶
 			if(rdo_IIS1.Checked == true)
-				Module.fo = 1;
+				Module.SoftDLUnit = 1;
 			else if (rdo_IIS2.Checked == true)
-				Module.fo = 2;
+				Module.SoftDLUnit = 2;
 			else if (rdo_SDS1.Checked == true)
-				Module.fo = 3;
+				Module.SoftDLUnit = 3;
 			else if (rdo_SDS2.Checked == true)
-				Module.fo = 4;
+				Module.SoftDLUnit = 4;
 			else if (rdo_EDS.Checked == true)
-				Module.fo = 7;
+				Module.SoftDLUnit = 7;
 
 			if(rdo_Soft.Checked == true)
 			{	// アプリケーションのVersion要求
@@ -500,14 +500,14 @@ namespace VALTAVO
 		}
 
 		/// <summary>
-		/// Asks the unit in Module.fo for its versions, with the controls locked until the
-		/// answer has come.
+		/// Asks the unit in Module.SoftDLUnit for its versions, with the controls locked until
+		/// the answer has come.
 		/// </summary>
 		unsafe private void SendVersionRequest(int command)
 		{
 			_tCOM_REQUEST_PARAM request = new _tCOM_REQUEST_PARAM();
 
-			request.unit = Module.fo;
+			request.unit = Module.SoftDLUnit;
 			request.command = command;
 			EnableControl(false);
 			if(!mParent.SendRequest(&request))

@@ -389,29 +389,29 @@ namespace VALTAVO
 			//装置種別：IIS1の場合
 			if( rdo_IIS1.Checked == IsSelectedRadioButton )
 			{
-				// Unit codes set in Module.fp: IIS1=1, IIS2=2, SDS1=3, SDS2=4, EDS=7. If none is
-				// checked, the previous value stays. IIS1 is checked by default.
-				Module.fp=1;
+				// Unit codes set in Module.SoftVerUnit: IIS1=1, IIS2=2, SDS1=3, SDS2=4, EDS=7. If
+				// none is checked, the previous value stays. IIS1 is checked by default.
+				Module.SoftVerUnit=1;
 			}
 			//装置種別：IIS2
 			else if( rdo_IIS2.Checked == IsSelectedRadioButton )
 			{
-				Module.fp=2;
+				Module.SoftVerUnit=2;
 			}
 			//装置種別：SDS1
 			else if( rdo_SDS1.Checked == IsSelectedRadioButton )
 			{
-				Module.fp=3;
+				Module.SoftVerUnit=3;
 			}
 			//装置種別：SDS2
 			else if( rdo_SDS2.Checked == IsSelectedRadioButton )
 			{
-				Module.fp=4;
+				Module.SoftVerUnit=4;
 			}
 			//装置種別：EDS
 			else if( rdo_EDS.Checked == IsSelectedRadioButton )
 			{
-				Module.fp=7;
+				Module.SoftVerUnit=7;
 			}
 
 
@@ -433,8 +433,8 @@ namespace VALTAVO
 		}
 
 		/// <summary>
-		/// Asks the unit in Module.fp for its software versions, with the controls locked until
-		/// the answer has come.
+		/// Asks the unit in Module.SoftVerUnit for its software versions, with the controls locked
+		/// until the answer has come.
 		/// </summary>
 		private void SendSoftVerRequest()
 		{
@@ -450,7 +450,7 @@ namespace VALTAVO
 		{
 			_tCOM_REQUEST_PARAM request = new _tCOM_REQUEST_PARAM();
 
-			request.unit = Module.fp;
+			request.unit = Module.SoftVerUnit;
 			request.command = command;
 			EnableControl(false);
 			if(!mParent.SendRequest(&request))

@@ -843,11 +843,11 @@ internal partial class Module
     public static unsafe void OnRequest(CZProtocol* c, _tCOM_REQUEST_PARAM* request)
     {
         int protocolEntry;
-        protocolEntry = lx(c, *(int*)((nint)request + 4));
+        protocolEntry = FindEntry(c, *(int*)((nint)request + 4));
         *(int*)((nint)c + 20) = protocolEntry;
         if (protocolEntry != 0)
         {
-            lz(protocolEntry, request);
+            StartRequest(protocolEntry, request);
         }
     }
 
@@ -856,7 +856,7 @@ internal partial class Module
     /// </summary>
     public static unsafe void OnResponse(CZProtocol* c, _tCOM_RESPONSE_PARAM* rsp)
     {
-        ps(*(int*)((nint)c + 16), rsp);
+        CallHandler(*(int*)((nint)c + 16), rsp);
     }
 
     /// <summary>
@@ -878,7 +878,7 @@ internal partial class Module
     /// <summary>
     /// Releases the two CStrings that ConstructApp built.
     /// </summary>
-    public static unsafe void oq(CPTEApp* c)
+    public static unsafe void DestroyApp(CPTEApp* c)
     {
         Release((CStringData*)((nint)(*(int*)((byte*)c + 64)) - 16));
         Release((CStringData*)((nint)(*(int*)((byte*)c + 68)) - 16));
@@ -974,7 +974,7 @@ internal partial class Module
     /// 1 BOOT.BIN, 2 DATA.BIN, in Soft\UNIT beside the program) to the work file at CPTEApp +64
     /// and returns its size; 0 when there is no image.
     /// </summary>
-    public static unsafe int pz(int ptn)
+    public static unsafe int CopyImageToWorkFile(int ptn)
     {
         string image = StoreImagePath(ptn);
         if (!System.IO.File.Exists(image))

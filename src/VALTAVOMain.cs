@@ -372,7 +372,7 @@ namespace VALTAVO
 
 		unsafe public void SendAbortRequest ()
 		{
-			Module.pr(pComManage);
+			Module.SendAbort(pComManage);
 			return;
 		}
 
@@ -723,13 +723,13 @@ namespace VALTAVO
 			CPTEApp		*pi = pApp;
 			if(pApp != null)
 			{
-				Module.oq(pApp);
+				Module.DestroyApp(pApp);
 				Module.delete(pi);
 			}
 			CZComManage	*pi1 = pComManage;
 			if(pComManage != null)
 			{
-				Module.po(pComManage);
+				Module.DestroyComManage(pComManage);
 				Module.delete(pi1);
 			}
 			

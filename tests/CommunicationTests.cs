@@ -88,7 +88,7 @@ namespace VALTAVO.Tests
 
 		public void Dispose()
 		{
-			Module.po(com);
+			Module.DestroyComManage(com);
 			Module.delete(com);
 			Environment.SetEnvironmentVariable("LDV_UNITS_OFF", null);
 		}

@@ -85,8 +85,8 @@ internal partial class Module
 	public const int DataChunk = 200;
 	static readonly object commLock = new object();
 
-	public static int fp;
-	public static int fo;
+	public static int SoftVerUnit;
+	public static int SoftDLUnit;
 	public static int bFstSTSflg;
 
 	/// <summary>
@@ -152,7 +152,7 @@ internal partial class Module
 	/// <summary>
 	/// The entry of a command, or 0 when the protocol does not know it.
 	/// </summary>
-	public static unsafe int lx(CZProtocol* c, int command)
+	public static unsafe int FindEntry(CZProtocol* c, int command)
 	{
 		if (command < 0 || command > 18 || *(int*)((nint)c + 28 + 8 * command) == 0)
 		{
@@ -165,7 +165,7 @@ internal partial class Module
 	/// Sends the request as one frame. Command 14 starts the download sequence, 15 sends its first
 	/// data frame from the work file, 16 ends it.
 	/// </summary>
-	public static unsafe void lz(int entry, _tCOM_REQUEST_PARAM* request)
+	public static unsafe void StartRequest(int entry, _tCOM_REQUEST_PARAM* request)
 	{
 		CZProtocol* p = (CZProtocol*)(nint)(*(int*)entry);
 		SeqSoftDownValtavo* seq = (SeqSoftDownValtavo*)(nint)(*(int*)((nint)p + 176));
@@ -194,7 +194,7 @@ internal partial class Module
 	/// <summary>
 	/// Hands the response to the delegate held in the gcroot at handler.
 	/// </summary>
-	public static unsafe void ps(int handler, _tCOM_RESPONSE_PARAM* rsp)
+	public static unsafe void CallHandler(int handler, _tCOM_RESPONSE_PARAM* rsp)
 	{
 		GetDelegate((gcroot*)(nint)handler)(rsp);
 	}
@@ -294,7 +294,7 @@ internal partial class Module
 				{
 					if (rsp->status == 1)
 					{
-						*(int*)((nint)p + 12) = Environment.TickCount + *(int*)(lx(p, *(int*)((nint)p + 8)) + 4) * 100;
+						*(int*)((nint)p + 12) = Environment.TickCount + *(int*)(FindEntry(p, *(int*)((nint)p + 8)) + 4) * 100;
 					}
 					else if (rsp->command == 15 && rsp->status == 0 && GetState(seq) == 2
 						&& *(int*)((nint)seq + 20) < *(int*)((nint)seq + 16))
@@ -358,7 +358,7 @@ internal partial class Module
 	/// Sends the abort (command 8) to the unit of the last request and stops the download
 	/// sequence.
 	/// </summary>
-	public static unsafe void pr(CZComManage* c)
+	public static unsafe void SendAbort(CZComManage* c)
 	{
 		CZProtocol* p = (CZProtocol*)(nint)(*(int*)((nint)c + 4));
 		lock (commLock)
@@ -371,7 +371,7 @@ internal partial class Module
 	/// <summary>
 	/// Stops the receive thread, closes the port and frees all but c itself.
 	/// </summary>
-	public static unsafe void po(CZComManage* c)
+	public static unsafe void DestroyComManage(CZComManage* c)
 	{
 		CZComMain* main = (CZComMain*)(nint)(*(int*)c);
 		CZProtocol* p = (CZProtocol*)(nint)(*(int*)((nint)c + 4));
