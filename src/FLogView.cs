@@ -240,7 +240,7 @@ namespace VALTAVO
 
 		public void SaveLog()
 		{
-			this.saveFileDialog1.FileName = this.mLogData.GetSaveFileNameA();
+			this.saveFileDialog1.FileName = this.mLogData.GetSaveFileName();
 			if (this.saveFileDialog1.ShowDialog() == DialogResult.OK)
 			{
 				this.mLogData.SaveLogs(this.saveFileDialog1.FileName);

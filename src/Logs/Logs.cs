@@ -43,7 +43,7 @@ namespace VALTAVO.Logs
         /// Slashes and colons are replaced because Windows file names cannot hold them, e.g. time
         /// "12:30:05" becomes "12-30-05". Date and time must be set first, e.g. by Read_Idx.
         /// </summary>
-        public string GetSaveFileNameA()
+        public string GetSaveFileName()
         {
             string ret1 = string.Format("LOG_{0}_{1}_", equip, logTypeString);
             string ret2 = string.Format("{0}_{1}.TXT", date.Replace('/', '-'), time.Replace(':', '-'));
