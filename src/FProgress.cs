@@ -306,13 +306,13 @@ namespace VALTAVO
 				if(Module.CopyImageToWorkFile(parent.mFilePtn) != 0) {
 					SetDownloadData(parent.mFilePtn);
 					if(Module.bFstSTSflg == 0) {	// ﾀﾞｳﾝﾛｰﾄﾞ開始?
-						System.Diagnostics.Trace.WriteLine((object)this, "SendSoftDownValtavoRequest - IN");
+						System.Diagnostics.Trace.WriteLine(this, "SendSoftDownValtavoRequest - IN");
 						// フェーズ１:ダウンロード開始 応答依存無 mDownloadingFlagを立てる
 						parent.mDownloadingFlag = true;
 						if(SendSoftDownValtavoRequest()) {
 							sendResult = true;
 						}
-						System.Diagnostics.Trace.WriteLine((object)this, "SendSoftDownValtavoRequest - OUT");
+						System.Diagnostics.Trace.WriteLine(this, "SendSoftDownValtavoRequest - OUT");
 						// ダウンロード中
 						Module.bFstSTSflg = 1;
 						if(sendResult) {
@@ -347,25 +347,25 @@ namespace VALTAVO
 				timer1.Enabled = false;
 				bool sendResult = false;
 				if(Module.bFstSTSflg == 1) {
-					System.Diagnostics.Trace.WriteLine((object)this, "SendSoftDownValtavoRequest2 - IN");
+					System.Diagnostics.Trace.WriteLine(this, "SendSoftDownValtavoRequest2 - IN");
 					// フェーズ２:ダウンロード中 応答依存無 mDownloadingFlagを立てる
 					parent.mDownloadingFlag = true;
 					if(SendSoftDownValtavoRequest2()) {
 						sendResult = true;
 					}
-					System.Diagnostics.Trace.WriteLine((object)this, "SendSoftDownValtavoRequest2 - OUT");
+					System.Diagnostics.Trace.WriteLine(this, "SendSoftDownValtavoRequest2 - OUT");
 					// 異常終了
 					Module.bFstSTSflg = 2;
 					timer1.Enabled = true;		// タイマ起動
 				}
 				else if(Module.bFstSTSflg ==2) {
-					System.Diagnostics.Trace.WriteLine((object)this, "SendSoftDownValtavoRequest3 - IN");
+					System.Diagnostics.Trace.WriteLine(this, "SendSoftDownValtavoRequest3 - IN");
 					// フェーズ３:ダウンロード異常終了 応答依存無 mDownloadingFlagを立てる
 					parent.mDownloadingFlag = true;
 					if(SendSoftDownValtavoRequest3()) {
 						sendResult = true;
 					}
-					System.Diagnostics.Trace.WriteLine((object)this, "SendSoftDownValtavoRequest3 - OUT");
+					System.Diagnostics.Trace.WriteLine(this, "SendSoftDownValtavoRequest3 - OUT");
 					// Any later tick that finds the flag down matches no phase and leaves
 					// sendResult false, so the dialog then closes with Abort.
 					Module.bFstSTSflg = 9;

@@ -66,9 +66,9 @@ namespace VALTAVO
 		public unsafe void ReceiveResponse2(_tCOM_RESPONSE_PARAM* pResponse)
 		{
 
-				// Only replies whose int at byte offset 4 is in 14..18 inclusive go to the
-				// progress window; every other reply is ignored by this form.
-				if ((*(int*)((byte*)pResponse + 4)) >= 14 && *(int*)((byte*)pResponse + 4) <= 18)
+				// Only replies to commands 14 to 18 go to the progress window; every other reply
+				// is ignored by this form.
+				if (pResponse->command >= 14 && pResponse->command <= 18)
 				{
 					mProgress.ReceiveResponse(pResponse);
 				}

@@ -472,10 +472,9 @@ internal partial class Module
     public static unsafe sbyte* GetBuffer(CSimpleStringT* c, int nLength)
     {
         CStringData* stringData = (CStringData*)((nint)(*(int*)c) - 16);
-        // This ORs two differences and tests the sign, which is true when the reference count
-        // exceeds 1 or the buffer is smaller than nLength. In either case the buffer has to be
-        // made private and large enough before the caller may write into it.
-        if ((1 - *(int*)((nint)stringData + 12) | *(int*)((nint)stringData + 8) - nLength) < 0)
+        // When the reference count exceeds 1 or the buffer is smaller than nLength, the buffer has
+        // to be made private and large enough before the caller may write into it.
+        if (*(int*)((nint)stringData + 12) > 1 || *(int*)((nint)stringData + 8) < nLength)
         {
             PrepareWrite(c, nLength);
         }
@@ -714,7 +713,7 @@ internal partial class Module
         sourceHandle = (GCHandle)new IntPtr(*(int*)r);
         target = (ResponseDelegate)sourceHandle.Target;
         targetHandle = (GCHandle)new IntPtr(*(int*)c);
-        targetHandle.Target = (object)target;
+        targetHandle.Target = target;
         return c;
     }
 
@@ -753,16 +752,16 @@ internal partial class Module
         {
             do
             {
-                data = *(byte*)((int)index + (nint)pbyBuff);
+                data = pbyBuff[index];
                 for (bit = 8; bit != 0; --bit)
                 {
                     // The lowest bit of the data and the lowest bit of the CRC decide whether the
                     // polynomial is applied. The data is shifted in both branches so the next bit
                     // moves into position.
-                    if ((((data ^ crc) & 1) != 0))
+                    if (((data ^ crc) & 1) != 0)
                     {
                         data >>= 1;
-                        crc = (ushort)((unchecked((ushort)(crc ^ 0x4002))) >> 1 | 0x8000);
+                        crc = (ushort)((crc ^ 0x4002) >> 1 | 0x8000);
                     }
                     else
                     {
@@ -827,8 +826,8 @@ internal partial class Module
             remaining = (uint)iLen;
             do
             {
-                checksum = (byte)((uint)(*pbyBuff) ^ (uint)checksum);
-                pbyBuff = (byte*)((nint)pbyBuff + 1);
+                checksum = (byte)(*pbyBuff ^ checksum);
+                pbyBuff++;
                 --remaining;
             }
             while (remaining != 0u);
@@ -843,7 +842,7 @@ internal partial class Module
     public static unsafe void OnRequest(CZProtocol* c, _tCOM_REQUEST_PARAM* request)
     {
         int protocolEntry;
-        protocolEntry = FindEntry(c, *(int*)((nint)request + 4));
+        protocolEntry = FindEntry(c, request->command);
         *(int*)((nint)c + 20) = protocolEntry;
         if (protocolEntry != 0)
         {

@@ -448,17 +448,7 @@ namespace VALTAVO
 
 		public bool GetMainteVisible()
 		{
-			const bool TRUE = true;
-			bool flag;
-
-			flag = false;
-
-			if(this.mOtherMainte.Visible == TRUE)
-			{
-				flag = true;
-			}
-
-			return(flag);
+			return(this.mOtherMainte.Visible);
 		}
 
 
@@ -719,18 +709,15 @@ namespace VALTAVO
 			{
 			}
 
-			// The pointer is copied before the call on pApp and is then used for the delete.
-			CPTEApp		*pi = pApp;
 			if(pApp != null)
 			{
 				Module.DestroyApp(pApp);
-				Module.delete(pi);
+				Module.delete(pApp);
 			}
-			CZComManage	*pi1 = pComManage;
 			if(pComManage != null)
 			{
 				Module.DestroyComManage(pComManage);
-				Module.delete(pi1);
+				Module.delete(pComManage);
 			}
 			
 			// Closing is always allowed.
@@ -747,7 +734,7 @@ namespace VALTAVO
 		{
 			int	ptn = 0;
 			
-			if( ((Control)this.mMonitoring).Visible )
+			if( this.mMonitoring.Visible )
 			{
 				if(this.mCnctSendingFlag == false)
 				{
@@ -853,7 +840,7 @@ namespace VALTAVO
 			fsz = this.ClientSize;
 			// The main menu fills the client height above the status bar with a 4 px gap, e.g. 734
 			// - 22 - 4 = 708.
-			this.mMainMenu.Height = (-4 - this.statusBar1.Height) + fsz.Height;
+			this.mMainMenu.Height = fsz.Height - this.statusBar1.Height - 4;
 			this.mMainMenu.Top = 0;
 			this.mMainMenu.Left = 0;
 			this.mMainMenu.MdiParent = this;				
@@ -869,7 +856,7 @@ namespace VALTAVO
 			birthtop = 0;
 			// Children take the width right of the menu less 5 px, e.g. 1016 - 300 - 5 = 711 for a
 			// 300 px menu.
-			birthleft = (-5 - this.mMainMenu.Width) + fsz.Width;
+			birthleft = fsz.Width - this.mMainMenu.Width - 5;
 			// Index 0 is the main menu itself, so the children start at 1.
 			for(i = 1; i < 16; ++i)
 			{
@@ -901,10 +888,7 @@ namespace VALTAVO
 
 		private void smnuSaveLog_Click(object sender, System.EventArgs e)
 		{
-			Child				child_number;
-			
-			child_number = this.mActiveChild;
-			switch(child_number)
+			switch(this.mActiveChild)
 			{
 				case Child.Hist:
 					this.mHist.SaveLog();
@@ -994,13 +978,11 @@ namespace VALTAVO
 
 		private void mnuFile_Popup ( object sender, System.EventArgs e)
 		{
-			Child		ch;
 			bool		flag = false;
 
 			// Only the history and self-test download views can save, and only when their
 			// SaveEnabled allows it.
-			ch = mActiveChild;
-			switch(ch)
+			switch(mActiveChild)
 			{
 				case Child.Hist:
 					flag = mHist.SaveEnabled;

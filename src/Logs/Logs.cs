@@ -221,7 +221,7 @@ namespace VALTAVO.Logs
         unsafe protected string MakeDateString(byte* dateData)
         {
             // The year is two bytes, high byte first, so bytes 7 and 208 give 7*256+208 = 2000.
-            int y = (int)*dateData * 256 + (int)*(dateData + 1);
+            int y = *dateData * 256 + *(dateData + 1);
             // The third and fourth bytes are printed first as two digits each, then the year as
             // four digits.
             string r = string.Format("{0:00}-{1:00}-{2:0000}", *(dateData + 2), *(dateData + 3), y);
