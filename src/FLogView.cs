@@ -6,6 +6,7 @@ namespace VALTAVO
     using System.Drawing;
     using System.Windows.Forms;
     using VALTAVO.Logs;
+    using VALTAVO.Communication;
  
     public partial class FLogView : global::BaseForms.FChildBaseForm
 	{
@@ -507,15 +508,15 @@ namespace VALTAVO
 		{
 			_tCOM_REQUEST_PARAM request = new _tCOM_REQUEST_PARAM();
 
-			request.unit = 1;
+			request.unit = CConstCommPID.DIR_IIS1;
 			if (this.rdo_IIS2.Checked)
-				request.unit = 2;
+				request.unit = CConstCommPID.DIR_IIS2;
 			else if (this.rdo_SDS1.Checked)
-				request.unit = 3;
+				request.unit = CConstCommPID.DIR_SDS1;
 			else if (this.rdo_SDS2.Checked)
-				request.unit = 4;
+				request.unit = CConstCommPID.DIR_SDS2;
 			else if (this.rdo_EDS.Checked)
-				request.unit = 7;
+				request.unit = CConstCommPID.DIR_EDS;
 			request.command = (this.mLogType == LogType.HistoricalData) ? 5 : 6;
 			this.SendRequest(&request);
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
+using VALTAVO.Communication;
 
 namespace VALTAVO
 {
@@ -251,15 +252,15 @@ namespace VALTAVO
 				MessageBox.Show(this, "Enter the test string.", "Pattern Test", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return;
 			}
-			request.unit = 1;
+			request.unit = CConstCommPID.DIR_IIS1;
 			if(rdo_IIS2.Checked)
-				request.unit = 2;
+				request.unit = CConstCommPID.DIR_IIS2;
 			else if(rdo_SDS1.Checked)
-				request.unit = 3;
+				request.unit = CConstCommPID.DIR_SDS1;
 			else if(rdo_SDS2.Checked)
-				request.unit = 4;
+				request.unit = CConstCommPID.DIR_SDS2;
 			else if(rdo_EDS.Checked)
-				request.unit = 7;
+				request.unit = CConstCommPID.DIR_EDS;
 			request.command = 7;
 			request.length = Math.Min(text.Length, 217);
 			System.Runtime.InteropServices.Marshal.Copy(text, 0, (IntPtr)request.data, request.length);

@@ -8,6 +8,7 @@ namespace VALTAVO
 
 	using VALTAVO ;
 	using VALTAVO.Logs ;
+	using VALTAVO.Communication;
 
 	/// <summary>
 	/// PTEからダウンロードフォーム
@@ -463,15 +464,15 @@ namespace VALTAVO
 
 			//取得対象名を記憶
 			if(rdo_IIS1.Checked == true)
-				Module.SoftDLUnit = 1;
+				Module.SoftDLUnit = CConstCommPID.DIR_IIS1;
 			else if (rdo_IIS2.Checked == true)
-				Module.SoftDLUnit = 2;
+				Module.SoftDLUnit = CConstCommPID.DIR_IIS2;
 			else if (rdo_SDS1.Checked == true)
-				Module.SoftDLUnit = 3;
+				Module.SoftDLUnit = CConstCommPID.DIR_SDS1;
 			else if (rdo_SDS2.Checked == true)
-				Module.SoftDLUnit = 4;
+				Module.SoftDLUnit = CConstCommPID.DIR_SDS2;
 			else if (rdo_EDS.Checked == true)
-				Module.SoftDLUnit = 7;
+				Module.SoftDLUnit = CConstCommPID.DIR_EDS;
 
 			if(rdo_Soft.Checked == true)
 			{	// アプリケーションのVersion要求
@@ -540,16 +541,16 @@ namespace VALTAVO
 		/// </summary>
 		private int SelectedFilePtn()
 		{
-			int ptn = 1;
+			int ptn = CConstCommPID.DIR_IIS1;
 
 			if(rdo_IIS2.Checked)
-				ptn = 2;
+				ptn = CConstCommPID.DIR_IIS2;
 			else if(rdo_SDS1.Checked)
-				ptn = 3;
+				ptn = CConstCommPID.DIR_SDS1;
 			else if(rdo_SDS2.Checked)
-				ptn = 4;
+				ptn = CConstCommPID.DIR_SDS2;
 			else if(rdo_EDS.Checked)
-				ptn = 7;
+				ptn = CConstCommPID.DIR_EDS;
 			if(rdo_Boot.Checked)
 				ptn |= 1 << 8;
 			else if(rdo_Data.Checked)

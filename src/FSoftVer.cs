@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using BaseForms;
 using SYSAZA_Structures;
+using VALTAVO.Communication;
 
 namespace VALTAVO
 {
@@ -389,29 +390,29 @@ namespace VALTAVO
 			//装置種別：IIS1の場合
 			if( rdo_IIS1.Checked == IsSelectedRadioButton )
 			{
-				// Unit codes set in Module.SoftVerUnit: IIS1=1, IIS2=2, SDS1=3, SDS2=4, EDS=7. If
-				// none is checked, the previous value stays. IIS1 is checked by default.
-				Module.SoftVerUnit=1;
+				// If none is checked, Module.SoftVerUnit keeps the previous unit. IIS1 is checked
+				// by default.
+				Module.SoftVerUnit=CConstCommPID.DIR_IIS1;
 			}
 			//装置種別：IIS2
 			else if( rdo_IIS2.Checked == IsSelectedRadioButton )
 			{
-				Module.SoftVerUnit=2;
+				Module.SoftVerUnit=CConstCommPID.DIR_IIS2;
 			}
 			//装置種別：SDS1
 			else if( rdo_SDS1.Checked == IsSelectedRadioButton )
 			{
-				Module.SoftVerUnit=3;
+				Module.SoftVerUnit=CConstCommPID.DIR_SDS1;
 			}
 			//装置種別：SDS2
 			else if( rdo_SDS2.Checked == IsSelectedRadioButton )
 			{
-				Module.SoftVerUnit=4;
+				Module.SoftVerUnit=CConstCommPID.DIR_SDS2;
 			}
 			//装置種別：EDS
 			else if( rdo_EDS.Checked == IsSelectedRadioButton )
 			{
-				Module.SoftVerUnit=7;
+				Module.SoftVerUnit=CConstCommPID.DIR_EDS;
 			}
 
 

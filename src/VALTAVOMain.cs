@@ -726,9 +726,9 @@ namespace VALTAVO
 
 		/// <summary>
 		/// Nothing is sent while mCnctSendingFlag is set, and the counter holds until it clears.
-		/// Otherwise mConnectCnt steps 0..5 and maps 1,2,3,4,5 to patterns 1,2,3,4,7. At 6, default
-		/// resets it to 0 and that tick sends nothing. One cycle is therefore 6 ticks, 3 s at 500
-		/// ms.
+		/// Otherwise mConnectCnt steps 0..5 and maps 1 to 5 to IIS1, IIS2, SDS1, SDS2 and EDS. At 6,
+		/// default resets it to 0 and that tick sends nothing. One cycle is therefore 6 ticks, 3 s
+		/// at 500 ms.
 		/// </summary>
 		public void Timer500_Tick ( object sender, System.EventArgs e)
 		{
@@ -741,19 +741,19 @@ namespace VALTAVO
 					switch(mConnectCnt)
 					{
 						case 1:
-							ptn = 1;
+							ptn = CConstCommPID.DIR_IIS1;
 							break;
 						case 2:
-							ptn = 2;
+							ptn = CConstCommPID.DIR_IIS2;
 							break;
 						case 3:
-							ptn = 3;
+							ptn = CConstCommPID.DIR_SDS1;
 							break;
 						case 4:
-							ptn = 4;
+							ptn = CConstCommPID.DIR_SDS2;
 							break;
 						case 5:
-							ptn = 7;
+							ptn = CConstCommPID.DIR_EDS;
 							break;
 						default:
 							mConnectCnt = 0;
@@ -791,19 +791,19 @@ namespace VALTAVO
 					switch(mConnectCnt)
 					{
 						case 1:
-							ptn = 1;
+							ptn = CConstCommPID.DIR_IIS1;
 							break;
 						case 2:
-							ptn = 2;
+							ptn = CConstCommPID.DIR_IIS2;
 							break;
 						case 3:
-							ptn = 3;
+							ptn = CConstCommPID.DIR_SDS1;
 							break;
 						case 4:
-							ptn = 4;
+							ptn = CConstCommPID.DIR_SDS2;
 							break;
 						case 5:
-							ptn = 7;
+							ptn = CConstCommPID.DIR_EDS;
 							break;
 						default:
 							mConnectCnt = 0;
